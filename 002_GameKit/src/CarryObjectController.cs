@@ -1,0 +1,7 @@
+using UnityEngine;
+using GameKit;
+
+public class CarryObjectController : MonoBehaviour
+{
+	public GameObject CarrinyObjectPrefab;
+}

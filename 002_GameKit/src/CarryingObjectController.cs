@@ -1,0 +1,7 @@
+using UnityEngine;
+using GameKit;
+
+public class CarryingObjectController : MonoBehaviour
+{
+	public GameObject CarryObjectPrefab;
+}

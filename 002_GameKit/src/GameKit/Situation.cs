@@ -1,0 +1,7 @@
+namespace GameKit {
+/// <summary>
+/// Abstract base with no members of its own.
+/// </summary>
+public abstract class Situation {
+}
+}
