@@ -230,7 +230,7 @@ namespace live2d{
 		/// Draws each non-empty builder at once with pass 0 of its material, then empties it.
 		/// Builders whose texture has no material keep their entries.
 		/// </summary>
-		private void flush()
+		internal void flush()
 		{
 			for (int count = builders.Count, i = 0; i < count; i++)
 			{

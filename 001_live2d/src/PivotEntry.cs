@@ -1,0 +1,11 @@
+namespace live2d
+{
+	internal partial class PivotEntry
+	{
+		// パラメタID
+		internal ParamID fg()
+		{
+			return paramId;
+		}
+	}
+}

@@ -1,0 +1,17 @@
+namespace live2d
+{
+	internal partial class TransformState
+	{
+		/// <summary>
+		/// Copies every field of another state.
+		/// </summary>
+		internal void an(TransformState src)
+		{
+			OffsetX = src.OffsetX;
+			OffsetY = src.OffsetY;
+			ScaleX = src.ScaleX;
+			ScaleY = src.ScaleY;
+			Rotation = src.Rotation;
+		}
+	}
+}
