@@ -46,7 +46,8 @@ namespace UnityEngine
 			{
 				string dir = Path.GetDirectoryName(file);
 				if (!Directory.Exists(dir)) return null;
-				file = Directory.GetFiles(dir, Path.GetFileName(file) + ".*").OrderBy(f => f).FirstOrDefault();
+				file = Directory.GetFiles(dir, Path.GetFileName(file) + ".*")
+					.FirstOrDefault(f => Path.GetFileNameWithoutExtension(f) == Path.GetFileName(path));
 				if (file == null) return null;
 			}
 			Object asset;
