@@ -13,10 +13,11 @@ public class TestScene1Controller : Controller {
 	}
 	
 	/// <summary>
-	/// Reports success at once, so a switch to this controller never fails. The parameter is
-	/// ignored.
+	/// Shows the count of the TestParam handed on, then reports success at once, so a switch to
+	/// this controller never fails.
 	/// </summary>
 	override public void OnLSWillResume (object parameterObject, System.Action<bool> completion) {
+		if (parameterObject != null) setCountLabel(((TestParam)parameterObject).countupNum);
 		completion(true);
 	}
 	

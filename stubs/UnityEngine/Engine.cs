@@ -78,6 +78,20 @@ namespace UnityEngine
 			throw new MissingFieldException(type.Name, field);
 		}
 
+		/// <summary>A button: calls the public method on the components of the active object at the path.</summary>
+		public static bool Click(string path, string method)
+		{
+			GameObject go = GameObject.Find(path);
+			if (go == null) return false;
+			bool found = false;
+			foreach (Component c in go.components.ToList())
+			{
+				MethodInfo m = c.GetType().GetMethod(method, Type.EmptyTypes);
+				if (m != null && c is MonoBehaviour) { m.Invoke(c, null); found = true; }
+			}
+			return found;
+		}
+
 		// ---- input -------------------------------------------------------------------------
 		public static void SetTouch(bool down, float x, float y)
 		{

@@ -1,0 +1,206 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using GameKit;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+	/// <summary>A controller that records what LocateService and the base class call on it.</summary>
+	public class ProbeController : Controller
+	{
+		public List<string> Calls = new List<string>();
+		public bool Accept = true;
+		public override void OnLSWillResume(object parameterObject, Action<bool> completion) { Calls.Add("WillResume " + parameterObject); completion(Accept); }
+		public override void OnLSResume() { Calls.Add("Resume"); }
+		public override void OnLSStop() { Calls.Add("Stop"); }
+		public override void OnLSDestroy() { Calls.Add("Destroy"); }
+		public override void OnPushBack() { Calls.Add("PushBack"); }
+	}
+
+	public class GameKitTests
+	{
+		static readonly string[] Controllers = { "TestScene1Controller", "TestScene2Controller", "TestScene3Controller", "Probe" };
+		static readonly string[] Scenes = { "TestScene1", "TestScene2", "TestScene3", "ProbeScene" };
+		Dictionary<string, int> loads = new Dictionary<string, int>();
+
+		static GameObject Services(string first) => Host.Build("Services", go =>
+		{
+			Host.Add<LocateService>(go, ("controllerNameList", Controllers.ToList()), ("sceneNameList", Scenes.ToList()),
+				("firstController", first), ("mainScene", "Main"));
+			go.AddComponent<TaskChainService>();
+			go.AddComponent<ScenarioService>();
+			Host.Add<GKUIPrefabService>(go, ("GKUIPrefabs", new List<GameObject> { Engine.Asset(() => new GameObject("Dialog")) }));
+		});
+
+		void Register(string scene, Func<GameObject> build)
+		{
+			Engine.RegisterScene(scene, () => { loads[scene] = loads.GetValueOrDefault(scene) + 1; build(); });
+		}
+
+		GameObject TestScene(int n, GameObject servicesPrefab = null) => Host.Build("TestScene" + n + "Controller", go =>
+		{
+			var ui = Host.Child(go, "UIRoot");
+			var label = Host.Child(ui, "Count").AddComponent<UILabel>();
+			Component c = go.AddComponent(Type.GetType("TestScene" + n + "Controller, GameKit"));
+			Engine.Set(c, "uiRoot", ui.AddComponent<UIRoot>());
+			Engine.Set(c, "servicesPrefab", servicesPrefab);
+			if (n != 3) Engine.Set(c, "countUpLable", label);
+		});
+
+		ProbeController probe;
+
+		void MainScene(string first)
+		{
+			Host.Reset();
+			for (int i = 1; i <= 3; i++) { int n = i; Register("TestScene" + n, () => TestScene(n)); }
+			Register("ProbeScene", () => Host.Build("Probe", go => probe = go.AddComponent<ProbeController>()));
+			Engine.RegisterScene("Main", () => { Services(first); Host.Build("TestLocateService", go => go.AddComponent<TestLocateService>()); });
+			Engine.LoadLevel("Main");
+		}
+
+		static bool Shown(string controller) => GameObject.Find(controller + "/UIRoot") != null;
+
+		[Fact]
+		public void J7_TestScenes_SwitchAmongThreeScenesSharingOneParameter()
+		{
+			MainScene("TestScene1Controller");
+			Engine.Run(0.2f);
+			Assert.True(Shown("TestScene1Controller"));
+			Assert.True(Engine.Click("TestScene1Controller", "onClickScene2"));
+			Engine.Run(0.2f);
+			Assert.True(Shown("TestScene2Controller"));
+			Assert.Null(GameObject.Find("TestScene1Controller"));
+			Assert.Contains("TestScene2Controller : switching success", Engine.Log);
+			Engine.Click("TestScene2Controller", "onClickScene1");
+			Engine.Run(0.1f);
+			Engine.Click("TestScene1Controller", "onClickScene3");
+			Engine.Run(0.2f);
+			Engine.Click("TestScene3Controller", "onClickScene1");
+			Engine.Run(0.1f);
+			Assert.True(Shown("TestScene1Controller"));
+			Assert.Null(GameObject.Find("TestScene3Controller"));
+			// Two clicks on the first button counted up; each scene was loaded once.
+			Assert.Equal("2", GameObject.Find("TestScene1Controller/UIRoot/Count").GetComponent<UILabel>().text);
+			Assert.Equal(new[] { 1, 1, 1 }, new[] { loads["TestScene1"], loads["TestScene2"], loads["TestScene3"] });
+		}
+
+		[Fact]
+		public void J7_SwitchDuringASwitch_IsDropped()
+		{
+			MainScene("TestScene1Controller");
+			Engine.Run(0.2f);
+			Engine.Click("TestScene1Controller", "onClickScene2");
+			Engine.Click("TestScene1Controller", "onClickScene3");
+			Engine.Step(0.03f);
+			Assert.Contains("isSwitching", Engine.Log);
+			Engine.Run(0.2f);
+			Assert.True(Shown("TestScene2Controller"));
+			Assert.False(loads.ContainsKey("TestScene3"));
+		}
+
+		[Fact]
+		public void J7_RefusedWillResume_RollsBack()
+		{
+			MainScene("TestScene1Controller");
+			Engine.Run(0.2f);
+			var service = ServiceUtil.Service<LocateService>();
+			bool? result = null;
+			service.SwitchController("Probe", null, r => result = r);
+			Engine.Run(0.1f);
+			// Loaded and accepted: the first controller stopped and was released.
+			Assert.True(result);
+			Assert.True(probe.gameObject.activeSelf);
+			service.SwitchController("TestScene1Controller", null, r => { });
+			Engine.Step(0.03f);
+			Assert.True(Shown("TestScene1Controller"));
+			probe.Accept = false;
+			service.SwitchController("Probe", "again", r => result = r);
+			Engine.Step(0.03f);
+			// Refused: nothing else stopped, the refusing controller hidden again.
+			Assert.False(result);
+			Assert.False(probe.gameObject.activeSelf);
+			Assert.True(Shown("TestScene1Controller"));
+			Assert.Equal(new[] { "WillResume ", "Resume", "Stop", "Destroy", "WillResume again" }, probe.Calls);
+		}
+
+		[Fact]
+		public void J8_ControllerOpenedAlone_MakesServicesOnceWaitsForDataAndResumes()
+		{
+			Host.Reset();
+			var servicesPrefab = Engine.Asset(() => Services("TestScene1Controller"));
+			Engine.RegisterScene("ProbeScene", () =>
+			{
+				probe = Host.Build("Probe", go => Host.Add<ProbeController>(go, ("servicesPrefab", servicesPrefab))).GetComponent<ProbeController>();
+				Host.Build("Probe2", go => Host.Add<ProbeController>(go, ("servicesPrefab", servicesPrefab)));
+			});
+			Engine.LoadLevel("ProbeScene");
+			Assert.Single(Engine.Live().Where(g => g.name == "Services"));
+			Assert.True(GameData.Data.Instance.IsLoaded);
+			Assert.Equal(new[] { "WillResume ", "Resume" }, probe.Calls);
+			Engine.Run(0.1f);
+			// Not the main scene: LocateService starts nothing.
+			Assert.Null(GameObject.Find("TestScene1Controller"));
+			Engine.PressKey(KeyCode.Escape);
+			Engine.Step(0.03f);
+			Assert.Equal("PushBack", probe.Calls.Last());
+			probe.Calls.Clear();
+			probe.Restart();
+			Assert.Equal(new[] { "Stop", "Destroy", "WillResume ", "Resume" }, probe.Calls);
+		}
+
+		[Fact]
+		public void J9_Services_FoundAndCached_PrefabsAndScenario()
+		{
+			MainScene("TestScene1Controller");
+			var locate = ServiceUtil.Service<LocateService>();
+			Assert.Same(locate, ServiceUtil.Service<LocateService>());
+			Assert.Equal("Dialog", ServiceUtil.Service<GKUIPrefabService>().GKUIPrefab("Dialog").name);
+			Assert.Null(ServiceUtil.Service<GKUIPrefabService>().GKUIPrefab("None"));
+
+			var scenario = ServiceUtil.Service<ScenarioService>();
+			var paragraphs = new List<Paragraph> { new Line(), new Line(), new Line() };
+			scenario.Initialize(paragraphs);
+			Assert.False(scenario.HasPrevious());
+			Assert.Null(scenario.PreviousParagraph());
+			var first = scenario.NextParagraph();
+			Assert.True(first.IsFirst && !first.IsLast);
+			scenario.NextParagraph();
+			var last = scenario.NextParagraph();
+			Assert.True(last.IsLast && !last.IsFirst);
+			Assert.False(scenario.HasNext());
+			Assert.Null(scenario.NextParagraph());
+			Assert.Same(paragraphs[1], scenario.PreviousParagraph());
+			Assert.True(scenario.HasPrevious());
+		}
+
+		class Line : Paragraph { }
+
+		[Fact]
+		public void J10_TaskChain_RunsActionsInOrderAtTheirWaits()
+		{
+			MainScene("TestScene1Controller");
+			var button = Host.Build("Tasks", go => go.AddComponent<TestTaskChainService>());
+			Engine.Click("Tasks", "OnClick");
+			Engine.Run(10f, 0.5f);
+			var tasks = Engine.Log.Where(l => l.StartsWith("this is task")).ToList();
+			Assert.Equal(new[] { "this is task1 / Time : 0", "this is task2 / Time : 3", "this is task3 / Time : 5", "this is task4 / Time : 5", "this is task5 / Time : 7.5" }, tasks);
+		}
+
+		[Fact]
+		public void J11_BlinkingLabel_BlinksAtItsIntervalAndStops()
+		{
+			Host.Reset();
+			var go = Host.Build("Label", g => { g.AddComponent<UILabel>().text = "TAP"; g.AddComponent<BlinkLabelFunction>(); });
+			var label = go.GetComponent<UILabel>();
+			go.GetComponent<BlinkLabelFunction>().StartAnimating(0.5f);
+			var seen = new List<string>();
+			for (int i = 0; i < 8; i++) { Engine.Step(0.25f); seen.Add(label.text); }
+			Assert.Equal(new[] { "TAP", "", "", "TAP", "TAP", "", "", "TAP" }, seen);
+			go.GetComponent<BlinkLabelFunction>().StopAnimating();
+			Engine.Run(2f, 0.25f);
+			Assert.Equal("TAP", label.text);
+		}
+	}
+}
