@@ -1,0 +1,108 @@
+using System.Linq;
+using Map2D;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+	public class TileMapTests
+	{
+		public const string Tmx = @"<?xml version=""1.0""?>
+<map width=""5"" height=""3"" tilewidth=""32"" tileheight=""32"">
+ <properties><property name=""ambientLight"" value=""0.5""/><property name=""playerX"" value=""1""/></properties>
+ <tileset firstgid=""1"" tilecount=""4"">
+  <tile id=""0""><properties><property name=""prefab"" value=""Block""/><property name=""colliderLayerName"" value=""Ground""/></properties></tile>
+  <tile id=""1""><properties><property name=""prefab"" value=""Block""/><property name=""colliderLayerName"" value=""Ground""/><property name=""colliderScaleY"" value=""0.5""/></properties></tile>
+  <tile id=""2""><properties><property name=""prefab"" value=""Coin""/><property name=""pool"" value=""true""/></properties></tile>
+  <tile id=""3""><properties><property name=""prefab"" value=""Block""/><property name=""colliderLayerName"" value=""Ground""/><property name=""colliderMaterial"" value=""Ice""/></properties></tile>
+ </tileset>
+ <layer name=""ground""><data>3,3,0,0,0,
+1,0,1,0,0,
+1,1,2,1,4</data><object gid=""1"" name=""Ignored"" x=""0"" y=""32""/></layer>
+ <objectgroup name=""objects"">
+  <object gid=""1"" name=""Switch"" type=""door"" x=""64"" y=""64""><properties><property name=""height"" value=""2""/></properties></object>
+  <object gid=""1"" name=""Door"" type=""door"" x=""96"" y=""64""/>
+ </objectgroup>
+</map>";
+
+		static TileMap Map()
+		{
+			Host.Reset();
+			Engine.AddLayer("Ground", 8);
+			Engine.Prefab("Tiles/Block", () => new GameObject("Block"));
+			Engine.Prefab("Tiles/Coin", () => new GameObject("Coin"));
+			Engine.RegisterResource("Tiles/Ice", new PhysicsMaterial2D());
+			Host.Build("ObjectPool", go => go.AddComponent<ObjectPool>());
+			var map = Host.Build("Stage", go => Host.Add<TileMap>(go, ("tileXml", new TextAsset(Tmx)), ("tileFolder", "Tiles/"))).GetComponent<TileMap>();
+			Engine.Step(0.03f);
+			return map;
+		}
+
+		static Transform Layer(TileMap map, string name) => map.transform.Find(name);
+
+		[Fact]
+		public void J13_Deploy_PlacesTilesCollidersAndObjects()
+		{
+			var map = Map();
+			Assert.True(map.IsDeployed);
+			Assert.Equal("0.5", map.Properties["ambientLight"]);
+			var ground = Layer(map, "ground");
+			var blocks = ground.Cast<Transform>().Where(t => t.name == "Block(Clone)").Select(t => t.localPosition).ToList();
+			// Bottom row (0) and the row above it; 20 units a tile, at the cell's centre.
+			Assert.Contains(new Vector3(10, 10, 0), blocks);
+			Assert.Contains(new Vector3(50, 30, 0), blocks);
+			Assert.Equal(7, blocks.Count);
+			Assert.Equal(2, ground.Cast<Transform>().Count(t => t.name == "Coin(Clone)"));
+
+			var colliders = ground.Cast<Transform>().Where(t => t.name == "collider")
+				.Select(t => (t.localPosition.x, t.localPosition.y, t.GetComponent<BoxCollider2D>())).ToList();
+			// Bottom row: one run of two alike tiles, then a new box where height, gap-free
+			// neighbours of another height, and material differ; the row above has a gap.
+			Assert.Equal(6, colliders.Count);
+			var bottom = colliders.Where(c => c.y == 10).OrderBy(c => c.x).ToList();
+			Assert.Equal(new[] { 20f, 50f, 70f, 90f }, bottom.Select(c => c.x));
+			Assert.Equal(new Vector2(40, 20), bottom[0].Item3.size);
+			Assert.Equal(10f, bottom[1].Item3.size.y);
+			Assert.NotNull(bottom[3].Item3.sharedMaterial);
+			Assert.Equal(8, bottom[0].Item3.gameObject.layer);
+			Assert.Equal(2, colliders.Count(c => c.y == 30));
+
+			// Objects: named, grouped by type, with their properties; none from the tile layer.
+			Assert.Null(ground.Find("Ignored"));
+			var door = map.GroupObjects["door"];
+			Assert.Equal(new[] { "Switch", "Door" }, door.Select(d => d.name));
+			var property = door[0].GetComponent<ObjectProperty>();
+			Assert.Same(map, property.Parent);
+			Assert.Equal("2", property.Dictionary["height"]);
+			Assert.Equal(new Vector3(50, 30, 0), door[0].transform.localPosition);
+		}
+
+		[Fact]
+		public void J13_ClearAndDeployAgain_TakesPooledTilesBack()
+		{
+			var map = Map();
+			var coins = Layer(map, "ground").Cast<Transform>().Where(t => t.name == "Coin(Clone)").Select(t => t.gameObject).ToList();
+			map.ClearTiles();
+			Engine.Step(0.03f);
+			Assert.Null(Layer(map, "ground"));
+			Assert.All(coins, c => Assert.False(c.activeSelf));
+			Assert.Empty(map.GroupObjects);
+			map.Deploy();
+			var again = Layer(map, "ground").Cast<Transform>().Where(t => t.name == "Coin(Clone)").Select(t => t.gameObject).ToList();
+			Assert.Equal(coins.ToHashSet(), again.ToHashSet());
+			Assert.All(again, c => Assert.True(c.activeInHierarchy));
+			map.Clear();
+			Assert.False(map.IsLoadeded);
+		}
+
+		[Fact]
+		public void J13_SizeAndTileToWorldMatrix()
+		{
+			var map = Map();
+			map.transform.localPosition = new Vector3(100, 0, 0);
+			Assert.Equal(100f, map.Width());
+			Assert.Equal(60f, map.Height());
+			Assert.Equal(new Vector3(140, 60, 0), map.TileToWorldMatrix().MultiplyPoint3x4(new Vector3(2, 3)));
+		}
+	}
+}
