@@ -13,7 +13,7 @@ public class AchievementItemController : MonoBehaviour
 
     void Update()
     {
-        if (!mInitialized && BattleController.Instance.State != BattleController.StateType.Load)
+        if (!mInitialized && BattleController.Instance.State != BattleController.StateType.Prepare)
         {
             mInitialized = true;
 

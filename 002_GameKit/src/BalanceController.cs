@@ -10,7 +10,7 @@ public class BalanceController : MonoBehaviour
 
     void Update()
     {
-        if (!mInitialized && BattleController.Instance.State != BattleController.StateType.Load)
+        if (!mInitialized && BattleController.Instance.State != BattleController.StateType.Prepare)
         {
             mInitialized = true;
 

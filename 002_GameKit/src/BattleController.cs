@@ -369,6 +369,8 @@ public class BattleController : GameKit.Controller
 		{
 				if (State == StateType.Pause) {
 						State = StateType.Play;
+						// Update turned the score off while paused: the staff roll alone keeps none.
+						Score.Enable = stageId != 1000;
 						
 						if (Everyplay.IsPaused ()) {
 								Everyplay.ResumeRecording ();

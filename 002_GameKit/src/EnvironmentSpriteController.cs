@@ -23,7 +23,7 @@ public class EnvironmentSpriteController : MonoBehaviour
 
     void Update()
     {
-        if (!mInitialized && BattleController.Instance.State != BattleController.StateType.Load)
+        if (!mInitialized && BattleController.Instance.State != BattleController.StateType.Prepare)
         {
             SpriteRenderer sprite = GetComponentInChildren<SpriteRenderer>();
             if(mDefaultSprite == null)

@@ -10,7 +10,7 @@ public class GravityScaleController : MonoBehaviour
     void Update()
     {
         // initialize
-        if (!mInitialized && BattleController.Instance.State != BattleController.StateType.Initial)
+        if (!mInitialized && BattleController.Instance.State != BattleController.StateType.Prepare)
         {
             mInitialized = true;
             ObjectProperty properties = GetComponent<ObjectProperty>();

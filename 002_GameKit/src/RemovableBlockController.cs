@@ -9,7 +9,7 @@ public class RemovableBlockController : MonoBehaviour {
 
 	void Update () {
         // initialize
-        if (!mInitialized && BattleController.Instance.State != BattleController.StateType.Initial)
+        if (!mInitialized && BattleController.Instance.State != BattleController.StateType.Prepare)
         {
             mInitialized = true;
             ObjectProperty properties = GetComponent<ObjectProperty>();

@@ -12,7 +12,7 @@ public class WarpController : MonoBehaviour {
     void Update()
     {
         // initialize
-        if (!mInitialized && BattleController.Instance.State != BattleController.StateType.Initial)
+        if (!mInitialized && BattleController.Instance.State != BattleController.StateType.Prepare)
         {
             mInitialized = true;
             ObjectProperty properties = GetComponent<ObjectProperty>();

@@ -22,7 +22,10 @@ namespace UnityEngine
 	}
 
 	public class Sprite : Object { }
-	public class AudioClip : Object { }
+	public class AudioClip : Object
+	{
+		public float length = 1f;
+	}
 	public class PhysicsMaterial2D : Object { }
 
 	public static class Resources

@@ -131,8 +131,15 @@ namespace UnityEngine
 		public bool loop;
 		public float volume = 1f;
 		public bool isPlaying { get; private set; }
-		public void Play() { isPlaying = clip != null; }
+		float playedTime;
+		public void Play() { isPlaying = clip != null; playedTime = 0; }
 		public void Stop() { isPlaying = false; }
+		/// <summary>A clip that does not loop ends after its length.</summary>
+		void Update()
+		{
+			playedTime += Time.deltaTime;
+			if (isPlaying && !loop && playedTime >= clip.length) isPlaying = false;
+		}
 	}
 
 	public class Camera : Behaviour

@@ -34,6 +34,8 @@ namespace UnityEngine
 			Application.loadedLevelName = "";
 			Application.persistentDataPath = System.IO.Path.GetTempPath();
 			RenderSettings.ambientLight = Color.white;
+			Everyplay.Reset();
+			IMobileSdkAdsUnityPlugin.IMobile.HideIcons();
 		}
 
 		static Engine() { Reset(); }

@@ -97,6 +97,7 @@ namespace UnityEngine
 		}
 
 		public Rigidbody2D rigidbody2D { get { return GetComponent<Rigidbody2D>(); } }
+		public GameObject gameObject { get { return this; } }
 
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 		public Component AddComponent(string className)

@@ -1,0 +1,7 @@
+public static class EveryplayUtil
+{
+	public static bool IsRecordingSupported()
+	{
+		return Everyplay.IsRecordingSupported();
+	}
+}
