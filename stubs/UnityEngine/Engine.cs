@@ -26,6 +26,11 @@ namespace UnityEngine
 		/// <summary>Forgets every object, scene, prefab and setting: a fresh engine.</summary>
 		public static void Reset()
 		{
+			foreach (GameObject go in objects)
+			{
+				go.destroyed = true;
+				foreach (Component c in go.components) c.destroyed = true;
+			}
 			objects.Clear(); coroutines.Clear(); timers.Clear(); pendingScenes.Clear(); scenes.Clear();
 			resources.Clear(); layers.Clear(); Log.Clear(); Graphics.Drawn.Clear();
 			layers["Default"] = 0;
