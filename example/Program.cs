@@ -127,7 +127,9 @@ public static class Program
 			GameObject go = GameObject.Find(name);
 			if (go == null) continue;
 			Controller c = go.GetComponent<Controller>();
-			shown.Add(name + (c.uiRoot != null && c.uiRoot.gameObject.activeInHierarchy ? " (UI shown)" : ""));
+			Transform count = go.transform.Find("UIRoot/Count");
+			shown.Add(name + (c.uiRoot != null && c.uiRoot.gameObject.activeInHierarchy ? " (UI shown)" : "")
+				+ (count != null ? " count \"" + count.GetComponent<UILabel>().text + "\"" : ""));
 		}
 		Console.WriteLine(string.Format("[{0:F2}s] controllers: {1}", Time.time, shown.Count == 0 ? "none" : string.Join(", ", shown)));
 		BattleController battle = BattleController.Instance;
