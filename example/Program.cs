@@ -129,7 +129,7 @@ public static class Program
 			Controller c = go.GetComponent<Controller>();
 			Transform count = go.transform.Find("UIRoot/Count");
 			shown.Add(name + (c.uiRoot != null && c.uiRoot.gameObject.activeInHierarchy ? " (UI shown)" : "")
-				+ (count != null ? " count \"" + count.GetComponent<UILabel>().text + "\"" : ""));
+				+ (count != null && count.GetComponent<UILabel>().text != "" ? " count " + count.GetComponent<UILabel>().text : ""));
 		}
 		Console.WriteLine(string.Format("[{0:F2}s] controllers: {1}", Time.time, shown.Count == 0 ? "none" : string.Join(", ", shown)));
 		BattleController battle = BattleController.Instance;
@@ -138,7 +138,8 @@ public static class Program
 			Transform ui = battle.uiRoot.transform;
 			string number(string path) { Transform t = ui.Find(path); return t == null ? "-" : t.GetComponent<UISpriteNumber>().number.ToString(); }
 			var views = ui.Find("View").Cast<Transform>().Where(v => v.gameObject.activeSelf).Select(v => v.name).ToList();
-			string player = PlayerController.Instance == null ? "none" : PlayerController.Instance.transform.position.ToString();
+			PlayerController p = PlayerController.Instance;
+			string player = p == null ? "none" : p.transform.position + " moving " + p.rigidbody2D.velocity;
 			Console.WriteLine(string.Format("  battle: {0}  score {1}  time {2}  highscore {3}  player {4}  environment {5}",
 				battle.State, number("Dashboard/ScoreFrame/ScoreNumber"), number("Dashboard/TimeFrame/TimeNumber"),
 				battle.Score.GetHighscore(), player, battle.Environment));
