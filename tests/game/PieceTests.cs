@@ -170,7 +170,7 @@ namespace Tests
 			Engine.Run(0.3f);
 			Assert.Equal("finished", Find("Star0").GetComponent<SpriteRenderer>().sprite.name);
 			Assert.Null(Find("Star1").GetComponent<SpriteRenderer>().sprite);
-			Assert.Equal(0, Find("Star1").GetComponent<AchievementItemController>().Id - 1);
+			Assert.Equal(1, Find("Star1").GetComponent<AchievementItemController>().Id);
 		}
 	}
 }

@@ -10,14 +10,15 @@ namespace Tests
 		public const string Tmx = @"<?xml version=""1.0""?>
 <map width=""5"" height=""3"" tilewidth=""32"" tileheight=""32"">
  <properties><property name=""ambientLight"" value=""0.5""/><property name=""playerX"" value=""1""/></properties>
- <tileset firstgid=""1"" tilecount=""4"">
+ <tileset firstgid=""1"" tilecount=""5"">
   <tile id=""0""><properties><property name=""prefab"" value=""Block""/><property name=""colliderLayerName"" value=""Ground""/></properties></tile>
   <tile id=""1""><properties><property name=""prefab"" value=""Block""/><property name=""colliderLayerName"" value=""Ground""/><property name=""colliderScaleY"" value=""0.5""/></properties></tile>
   <tile id=""2""><properties><property name=""prefab"" value=""Coin""/><property name=""pool"" value=""true""/></properties></tile>
   <tile id=""3""><properties><property name=""prefab"" value=""Block""/><property name=""colliderLayerName"" value=""Ground""/><property name=""colliderMaterial"" value=""Ice""/></properties></tile>
+  <tile id=""4""><properties><property name=""prefab"" value=""Block""/><property name=""colliderLayerName"" value=""Water""/></properties></tile>
  </tileset>
  <layer name=""ground""><data>3,3,0,0,0,
-1,0,1,0,0,
+1,0,1,5,0,
 1,1,2,1,4</data><object gid=""1"" name=""Ignored"" x=""0"" y=""32""/></layer>
  <objectgroup name=""objects"">
   <object gid=""1"" name=""Switch"" type=""door"" x=""64"" y=""64""><properties><property name=""height"" value=""2""/></properties></object>
@@ -51,21 +52,21 @@ namespace Tests
 			// Bottom row (0) and the row above it; 20 units a tile, at the cell's centre.
 			Assert.Contains(new Vector3(10, 10, 0), blocks);
 			Assert.Contains(new Vector3(50, 30, 0), blocks);
-			Assert.Equal(7, blocks.Count);
+			Assert.Equal(8, blocks.Count);
 			Assert.Equal(2, ground.Cast<Transform>().Count(t => t.name == "Coin(Clone)"));
 
 			var colliders = ground.Cast<Transform>().Where(t => t.name == "collider")
 				.Select(t => (t.localPosition.x, t.localPosition.y, t.GetComponent<BoxCollider2D>())).ToList();
-			// Bottom row: one run of two alike tiles, then a new box where height, gap-free
-			// neighbours of another height, and material differ; the row above has a gap.
-			Assert.Equal(6, colliders.Count);
+			// Bottom row: one run of two alike tiles, then a new box where the height and the
+			// material differ; the row above has a gap, then another layer.
+			Assert.Equal(7, colliders.Count);
 			var bottom = colliders.Where(c => c.y == 10).OrderBy(c => c.x).ToList();
 			Assert.Equal(new[] { 20f, 50f, 70f, 90f }, bottom.Select(c => c.x));
 			Assert.Equal(new Vector2(40, 20), bottom[0].Item3.size);
 			Assert.Equal(10f, bottom[1].Item3.size.y);
 			Assert.NotNull(bottom[3].Item3.sharedMaterial);
 			Assert.Equal(8, bottom[0].Item3.gameObject.layer);
-			Assert.Equal(2, colliders.Count(c => c.y == 30));
+			Assert.Equal(3, colliders.Count(c => c.y == 30));
 
 			// Objects: named, grouped by type, with their properties; none from the tile layer.
 			Assert.Null(ground.Find("Ignored"));
