@@ -39,7 +39,7 @@ public static class World
 	}
 
 	// ---- helpers -----------------------------------------------------------------------------
-	static GameObject Obj(string name, GameObject parent = null, string layer = null, string tag = null)
+	public static GameObject Obj(string name, GameObject parent = null, string layer = null, string tag = null)
 	{
 		var go = new GameObject(name);
 		if (parent != null) go.transform.parent = parent.transform;
@@ -47,14 +47,14 @@ public static class World
 		if (tag != null) go.tag = tag;
 		return go;
 	}
-	static T Add<T>(GameObject go, params (string field, object value)[] fields) where T : Component
+	public static T Add<T>(GameObject go, params (string field, object value)[] fields) where T : Component
 	{
 		T c = go.AddComponent<T>();
 		foreach (var (field, value) in fields) Engine.Set(c, field, value);
 		return c;
 	}
 	/// <summary>An object of a scene, set up before it wakes, as a scene file makes it.</summary>
-	static GameObject Build(string name, GameObject parent, Action<GameObject> setup)
+	public static GameObject Build(string name, GameObject parent, Action<GameObject> setup)
 	{
 		GameObject go = Obj(name, parent);
 		go.SetActive(false);

@@ -25,13 +25,13 @@ namespace Tests
 		static readonly string[] Scenes = { "TestScene1", "TestScene2", "TestScene3", "ProbeScene" };
 		Dictionary<string, int> loads = new Dictionary<string, int>();
 
-		static GameObject Services(string first) => Host.Build("Services", go =>
+		static GameObject Services(string first) => World.Build("Services", null, go =>
 		{
-			Host.Add<LocateService>(go, ("controllerNameList", Controllers.ToList()), ("sceneNameList", Scenes.ToList()),
+			World.Add<LocateService>(go, ("controllerNameList", Controllers.ToList()), ("sceneNameList", Scenes.ToList()),
 				("firstController", first), ("mainScene", "Main"));
 			go.AddComponent<TaskChainService>();
 			go.AddComponent<ScenarioService>();
-			Host.Add<GKUIPrefabService>(go, ("GKUIPrefabs", new List<GameObject> { Engine.Asset(() => new GameObject("Dialog")) }));
+			World.Add<GKUIPrefabService>(go, ("GKUIPrefabs", new List<GameObject> { Engine.Asset(() => new GameObject("Dialog")) }));
 		});
 
 		void Register(string scene, Func<GameObject> build)
@@ -39,10 +39,10 @@ namespace Tests
 			Engine.RegisterScene(scene, () => { loads[scene] = loads.GetValueOrDefault(scene) + 1; build(); });
 		}
 
-		GameObject TestScene(int n, GameObject servicesPrefab = null) => Host.Build("TestScene" + n + "Controller", go =>
+		GameObject TestScene(int n, GameObject servicesPrefab = null) => World.Build("TestScene" + n + "Controller", null, go =>
 		{
-			var ui = Host.Child(go, "UIRoot");
-			var label = Host.Child(ui, "Count").AddComponent<UILabel>();
+			var ui = World.Obj("UIRoot", go);
+			var label = World.Obj("Count", ui).AddComponent<UILabel>();
 			Component c = go.AddComponent(Type.GetType("TestScene" + n + "Controller, GameKit"));
 			Engine.Set(c, "uiRoot", ui.AddComponent<UIRoot>());
 			Engine.Set(c, "servicesPrefab", servicesPrefab);
@@ -55,8 +55,8 @@ namespace Tests
 		{
 			Host.Reset();
 			for (int i = 1; i <= 3; i++) { int n = i; Register("TestScene" + n, () => TestScene(n)); }
-			Register("ProbeScene", () => Host.Build("Probe", go => probe = go.AddComponent<ProbeController>()));
-			Engine.RegisterScene("Main", () => { Services(first); Host.Build("TestLocateService", go => go.AddComponent<TestLocateService>()); });
+			Register("ProbeScene", () => World.Build("Probe", null, go => probe = go.AddComponent<ProbeController>()));
+			Engine.RegisterScene("Main", () => { Services(first); World.Build("TestLocateService", null, go => go.AddComponent<TestLocateService>()); });
 			Engine.LoadLevel("Main");
 		}
 
@@ -132,8 +132,8 @@ namespace Tests
 			var servicesPrefab = Engine.Asset(() => Services("TestScene1Controller"));
 			Engine.RegisterScene("ProbeScene", () =>
 			{
-				probe = Host.Build("Probe", go => Host.Add<ProbeController>(go, ("servicesPrefab", servicesPrefab))).GetComponent<ProbeController>();
-				Host.Build("Probe2", go => Host.Add<ProbeController>(go, ("servicesPrefab", servicesPrefab)));
+				probe = World.Build("Probe", null, go => World.Add<ProbeController>(go, ("servicesPrefab", servicesPrefab))).GetComponent<ProbeController>();
+				World.Build("Probe2", null, go => World.Add<ProbeController>(go, ("servicesPrefab", servicesPrefab)));
 			});
 			Engine.LoadLevel("ProbeScene");
 			Assert.Single(Engine.Live().Where(g => g.name == "Services"));
@@ -181,7 +181,7 @@ namespace Tests
 		public void J10_TaskChain_RunsActionsInOrderAtTheirWaits()
 		{
 			MainScene("TestScene1Controller");
-			var button = Host.Build("Tasks", go => go.AddComponent<TestTaskChainService>());
+			var button = World.Build("Tasks", null, go => go.AddComponent<TestTaskChainService>());
 			Engine.Click("Tasks", "OnClick");
 			Engine.Run(10f, 0.5f);
 			var tasks = Engine.Log.Where(l => l.StartsWith("this is task")).ToList();
@@ -192,7 +192,7 @@ namespace Tests
 		public void J11_BlinkingLabel_BlinksAtItsIntervalAndStops()
 		{
 			Host.Reset();
-			var go = Host.Build("Label", g => { g.AddComponent<UILabel>().text = "TAP"; g.AddComponent<BlinkLabelFunction>(); });
+			var go = World.Build("Label", null, g => { g.AddComponent<UILabel>().text = "TAP"; g.AddComponent<BlinkLabelFunction>(); });
 			var label = go.GetComponent<UILabel>();
 			go.GetComponent<BlinkLabelFunction>().StartAnimating(0.5f);
 			var seen = new List<string>();

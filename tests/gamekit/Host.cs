@@ -19,30 +19,5 @@ namespace Tests
 			System.IO.Directory.CreateDirectory(folder);
 			Engine.SetPersistentDataPath(folder);
 		}
-
-		/// <summary>An object made inactive, set up, then activated: its components wake with their fields set.</summary>
-		public static GameObject Build(string name, Action<GameObject> setup, Transform parent = null)
-		{
-			var go = new GameObject(name);
-			go.SetActive(false);
-			if (parent != null) go.transform.parent = parent;
-			setup(go);
-			go.SetActive(true);
-			return go;
-		}
-
-		public static T Add<T>(GameObject go, params (string field, object value)[] fields) where T : Component
-		{
-			var c = go.AddComponent<T>();
-			foreach (var (field, value) in fields) Engine.Set(c, field, value);
-			return c;
-		}
-
-		public static GameObject Child(GameObject parent, string name)
-		{
-			var go = new GameObject(name);
-			go.transform.parent = parent.transform;
-			return go;
-		}
 	}
 }

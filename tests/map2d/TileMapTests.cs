@@ -33,8 +33,8 @@ namespace Tests
 			Engine.Prefab("Tiles/Block", () => new GameObject("Block"));
 			Engine.Prefab("Tiles/Coin", () => new GameObject("Coin"));
 			Engine.RegisterResource("Tiles/Ice", new PhysicsMaterial2D());
-			Host.Build("ObjectPool", go => go.AddComponent<ObjectPool>());
-			var map = Host.Build("Stage", go => Host.Add<TileMap>(go, ("tileXml", new TextAsset(Tmx)), ("tileFolder", "Tiles/"))).GetComponent<TileMap>();
+			World.Build("ObjectPool", null, go => go.AddComponent<ObjectPool>());
+			var map = World.Build("Stage", null, go => World.Add<TileMap>(go, ("tileXml", new TextAsset(Tmx)), ("tileFolder", "Tiles/"))).GetComponent<TileMap>();
 			Engine.Step(0.03f);
 			return map;
 		}
