@@ -1,5 +1,4 @@
-// Stand-in for the ad service's plug-in: it shows no ads, and keeps whether its icons are shown
-// and where.
+// Stand-in for the ad service's plug-in: it shows no ads, and keeps whether its icons are shown.
 namespace IMobileSdkAdsUnityPlugin
 {
 	public enum AdAlignPosition { AD_ALIGN_POSITION_LEFT, AD_ALIGN_POSITION_CENTER, AD_ALIGN_POSITION_RIGHT }
@@ -8,14 +7,10 @@ namespace IMobileSdkAdsUnityPlugin
 	public static class IMobile
 	{
 		public static bool IconsShown { get; private set; }
-		public static AdAlignPosition Align { get; private set; }
-		public static AdValignPosition Valign { get; private set; }
 
 		public static void ShowIcons(AdAlignPosition align, AdValignPosition valign)
 		{
 			IconsShown = true;
-			Align = align;
-			Valign = valign;
 		}
 
 		public static void HideIcons() { IconsShown = false; }

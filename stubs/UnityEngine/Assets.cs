@@ -68,9 +68,8 @@ namespace UnityEngine
 	public class AssetBundle : Object
 	{
 		internal string folder;
-		public bool unloaded { get; private set; }
 		public Object Load(string name, Type type) { return Resources.FromFolder(folder, name, type); }
-		public void Unload(bool unloadAllLoadedObjects) { unloaded = true; }
+		public void Unload(bool unloadAllLoadedObjects) { }
 	}
 
 	/// <summary>Reads "file://" addresses (and plain paths) from this machine only.</summary>

@@ -43,17 +43,6 @@ namespace UnityEngine
 		}
 	}
 
-	public class CircleCollider2D : Collider2D
-	{
-		public float radius = 0.5f;
-		internal override bool Overlaps(Vector2 point, float r)
-		{
-			Vector2 d = point - (Vector2)transform.position;
-			float reach = radius * Mathf.Max(transform.lossyScale.x, transform.lossyScale.y) + r;
-			return d.sqrMagnitude <= reach * reach;
-		}
-	}
-
 	/// <summary>A contact, made by the host when it delivers OnCollisionEnter2D.</summary>
 	public class Collision2D
 	{
@@ -81,19 +70,11 @@ namespace UnityEngine
 		}
 	}
 
-	public class Renderer : Component
-	{
-		public bool enabled = true;
-		public Material sharedMaterial;
-	}
-
-	public class SpriteRenderer : Renderer
+	public class SpriteRenderer : Component
 	{
 		public Sprite sprite;
 		public Color color = Color.white;
 	}
-
-	public class MeshRenderer : Renderer { }
 
 	public class MeshFilter : Component
 	{
@@ -121,8 +102,7 @@ namespace UnityEngine
 
 	public class Animation : Behaviour
 	{
-		public bool isPlaying { get; private set; }
-		public bool Play() { isPlaying = true; return true; }
+		public bool Play() { return true; }
 	}
 
 	public class AudioSource : Behaviour
@@ -142,8 +122,5 @@ namespace UnityEngine
 		}
 	}
 
-	public class Camera : Behaviour
-	{
-		public Color backgroundColor;
-	}
+	public class Camera : Behaviour { }
 }

@@ -74,7 +74,6 @@ namespace UnityEngine
 
 		/// <summary>Sets a field of a component (public or not), as the editor's inspector does.</summary>
 		public static void Set(object target, string field, object value) { FieldOf(target.GetType(), field).SetValue(target, value); }
-		public static object Get(object target, string field) { return FieldOf(target.GetType(), field).GetValue(target); }
 		static FieldInfo FieldOf(Type type, string field)
 		{
 			for (Type t = type; t != null; t = t.BaseType)
@@ -103,7 +102,6 @@ namespace UnityEngine
 		public static void SetTouch(bool down, float x, float y)
 		{
 			if (down && !Input.mouseHeld) Input.mouseDown = true;
-			if (!down && Input.mouseHeld) Input.mouseUp = true;
 			Input.mouseHeld = down;
 			Input.mousePosition = new Vector3(x, y, 0);
 		}
@@ -388,14 +386,12 @@ namespace UnityEngine
 		public static float fixedDeltaTime { get; private set; }
 		public static float time { get; private set; }
 		public static float realtimeSinceStartup { get; private set; }
-		public static int frameCount { get; private set; }
-		internal static void Reset() { deltaTime = fixedDeltaTime = time = realtimeSinceStartup = 0; frameCount = 0; }
+		internal static void Reset() { deltaTime = fixedDeltaTime = time = realtimeSinceStartup = 0; }
 		internal static void Advance(float dt)
 		{
 			deltaTime = fixedDeltaTime = dt;
 			time += dt;
 			realtimeSinceStartup += dt;
-			frameCount++;
 		}
 	}
 
@@ -403,15 +399,14 @@ namespace UnityEngine
 
 	public static class Input
 	{
-		internal static bool mouseHeld, mouseDown, mouseUp;
+		internal static bool mouseHeld, mouseDown;
 		internal static HashSet<KeyCode> keysDown = new HashSet<KeyCode>();
 		public static Vector3 mousePosition { get; internal set; }
-		internal static void Reset() { mouseHeld = mouseDown = mouseUp = false; keysDown.Clear(); mousePosition = Vector3.zero; }
-		internal static void EndFrame() { mouseDown = mouseUp = false; keysDown.Clear(); }
+		internal static void Reset() { mouseHeld = mouseDown = false; keysDown.Clear(); mousePosition = Vector3.zero; }
+		internal static void EndFrame() { mouseDown = false; keysDown.Clear(); }
 		public static bool GetKeyDown(KeyCode key) { return keysDown.Contains(key); }
 		public static bool GetMouseButton(int button) { return button == 0 && mouseHeld; }
 		public static bool GetMouseButtonDown(int button) { return button == 0 && mouseDown; }
-		public static bool GetMouseButtonUp(int button) { return button == 0 && mouseUp; }
 	}
 
 	public static class Screen
@@ -423,7 +418,6 @@ namespace UnityEngine
 	public static class Debug
 	{
 		public static void Log(object message) { Engine.Log.Add(message == null ? "Null" : message.ToString()); }
-		public static void LogWarning(object message) { Engine.Log.Add("warning: " + message); }
 		public static void LogError(object message) { Engine.Log.Add("error: " + message); }
 		public static void Break() { Engine.Log.Add("break"); }
 	}

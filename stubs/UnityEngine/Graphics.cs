@@ -11,7 +11,6 @@ namespace UnityEngine
 		Vector2[] uvArray = new Vector2[0];
 		Color[] colorArray = new Color[0];
 		int[] triangleArray = new int[0];
-		public bool isDynamic { get; private set; }
 
 		// As in the engine, the getters hand out copies.
 		public Vector3[] vertices { get { return (Vector3[])vertexArray.Clone(); } set { vertexArray = (Vector3[])value.Clone(); } }
@@ -20,7 +19,7 @@ namespace UnityEngine
 		public int[] triangles { get { return (int[])triangleArray.Clone(); } set { triangleArray = (int[])value.Clone(); } }
 		public int vertexCount { get { return vertexArray.Length; } }
 
-		public void MarkDynamic() { isDynamic = true; }
+		public void MarkDynamic() { }
 		public void Optimize() { }
 		public void RecalculateNormals() { }
 		public void RecalculateBounds() { }
