@@ -15,7 +15,11 @@ using UnityEngine;
 public static class Program
 {
 	const float Frame = 1f / 30f;
-	const string Help = "commands: wait SECONDS | tap | hold SECONDS | back | pause | click PATH METHOD | contact PATH PATH | move PATH X Y | character X Y [GROUP] | quit";
+	const string Help = "commands: wait SECONDS | tap | hold SECONDS | back | pause | click PATH METHOD | contact PATH PATH | move PATH X Y | character X Y [GROUP] | scenario N | prefab NAME | blink SECONDS|stop | quit";
+	static int videosPlayed;
+
+	/// <summary>A paragraph of the scenario command: its number.</summary>
+	class Page : Paragraph { public int Number; }
 
 	public static int Main(string[] args)
 	{
@@ -75,7 +79,7 @@ public static class Program
 			case "back": Engine.PressKey(KeyCode.Escape); Engine.Step(Frame); break;
 			case "pause": Engine.Broadcast("OnApplicationPause", true); Engine.Step(Frame); break;
 			case "click":
-				UIButtonAnimation button = Find(w[1]).GetComponent<UIButtonAnimation>();
+				UIButton button = Find(w[1]).GetComponent<UIButton>();
 				if (button != null && !button.isEnabled) throw new InvalidOperationException("button disabled");
 				if (!Engine.Click(w[1], w[2])) throw new MissingMethodException(w[1], w[2]);
 				Engine.Step(Frame);
@@ -88,14 +92,31 @@ public static class Program
 				Engine.Step(Frame);
 				break;
 			case "character": Character(assets, new Vector2(Number(w[1]), Number(w[2])), w.Length > 3 ? w[3] : "idle"); Engine.Step(Frame); break;
+			case "scenario": Scenario(int.Parse(w[1])); break;
+			case "prefab":
+				GameObject prefab = ServiceUtil.Service<GKUIPrefabService>().GKUIPrefab(w[1]);
+				Console.WriteLine(prefab == null ? "  no prefab named " + w[1] : "  prefab " + prefab.name);
+				break;
+			case "blink":
+				BlinkLabelFunction blink = UnityEngine.Object.FindObjectOfType<BlinkLabelFunction>();
+				if (blink == null) throw new InvalidOperationException("no label to blink");
+				if (w[1] == "stop") blink.StopAnimating(); else blink.StartAnimating(Number(w[1]));
+				Engine.Step(Frame);
+				break;
 			default: Console.WriteLine(Help); break;
 		}
 	}
 
-	/// <summary>Both objects get the contact: a trigger's enter when either collider is a trigger, else a collision's.</summary>
+	/// <summary>Both objects get the contact: a trigger's enter when either collider is a trigger, else a collision's.
+	/// A disabled collider or an inactive object makes no contact.</summary>
 	public static void Contact(GameObject a, GameObject b)
 	{
 		Collider2D ca = a.GetComponent<Collider2D>(), cb = b.GetComponent<Collider2D>();
+		if (!ca.enabled || !cb.enabled || !a.activeInHierarchy || !b.activeInHierarchy)
+		{
+			Console.WriteLine("  no contact: a collider is off");
+			return;
+		}
 		if (ca.isTrigger || cb.isTrigger)
 		{
 			a.SendMessage("OnTriggerEnter2D", cb);
@@ -119,6 +140,19 @@ public static class Program
 		return canvas;
 	}
 
+	/// <summary>The scenario service with N paragraphs, stepped to the end and past it, then back and past the start.</summary>
+	static void Scenario(int count)
+	{
+		ScenarioService scenario = ServiceUtil.Service<ScenarioService>();
+		scenario.Initialize(Enumerable.Range(1, count).Select(n => (Paragraph)new Page { Number = n }).ToList());
+		for (int i = 0; i <= count; i++) Console.WriteLine("  next: " + Show(scenario.NextParagraph()));
+		for (int i = 0; i < count; i++) Console.WriteLine("  previous: " + Show(scenario.PreviousParagraph()));
+	}
+	static string Show(Paragraph p)
+	{
+		return p == null ? "none" : string.Format("paragraph {0}  first {1}  last {2}", ((Page)p).Number, p.IsFirst, p.IsLast);
+	}
+
 	static void Print()
 	{
 		var shown = new List<string>();
@@ -127,11 +161,13 @@ public static class Program
 			GameObject go = GameObject.Find(name);
 			if (go == null) continue;
 			Controller c = go.GetComponent<Controller>();
-			Transform count = go.transform.Find("UIRoot/Count");
-			shown.Add(name + (c.uiRoot != null && c.uiRoot.gameObject.activeInHierarchy ? " (UI shown)" : "")
-				+ (count != null && count.GetComponent<UILabel>().text != "" ? " count " + count.GetComponent<UILabel>().text : ""));
+			Transform count = go.transform.Find("UIRoot/Count"), label = go.transform.Find("UIRoot/Label");
+			bool ui = c.uiRoot != null && c.uiRoot.gameObject.activeInHierarchy;
+			shown.Add(name + (ui ? " (UI shown)" : "")
+				+ (count != null && count.GetComponent<UILabel>().text != "" ? " count " + count.GetComponent<UILabel>().text : "")
+				+ (ui && label != null ? " label \"" + label.GetComponent<UILabel>().text + "\"" : ""));
 		}
-		Console.WriteLine(string.Format("[{0:F2}s] controllers: {1}", Time.time, shown.Count == 0 ? "none" : string.Join(", ", shown)));
+		Console.WriteLine(string.Format("[{0:F2}s] controllers: {1}{2}", Time.time, shown.Count == 0 ? "none" : string.Join(", ", shown), Wipe.IsCovered ? "  (wiped)" : ""));
 		BattleController battle = BattleController.Instance;
 		if (battle != null && battle.gameObject.activeInHierarchy && battle.uiRoot != null)
 		{
@@ -139,15 +175,25 @@ public static class Program
 			string number(string path) { Transform t = ui.Find(path); return t == null ? "-" : t.GetComponent<UISpriteNumber>().number.ToString(); }
 			var views = ui.Find("View").Cast<Transform>().Where(v => v.gameObject.activeSelf).Select(v => v.name).ToList();
 			PlayerController p = PlayerController.Instance;
-			string player = p == null ? "none" : p.transform.position + " moving " + p.rigidbody2D.velocity;
+			string player = p == null ? "none" : p.transform.position + " moving " + p.rigidbody2D.velocity + (p.isGrowing() ? " grown" : "")
+				+ (p.transform.Find("Sprite/DoubleJump").gameObject.activeSelf ? " double-jump mark" : "")
+				+ string.Concat(p.GetComponentsInChildren<CarryingObjectController>().Select(o => " carrying " + o.name));
 			Console.WriteLine(string.Format("  battle: {0}  score {1}  time {2}  highscore {3}  player {4}  environment {5}",
 				battle.State, number("Dashboard/ScoreFrame/ScoreNumber"), number("Dashboard/TimeFrame/TimeNumber"),
 				battle.Score.GetHighscore(), player, battle.Environment));
-			Console.WriteLine("  views: " + (views.Count == 0 ? "none" : string.Join(", ", views)) + (IMobileSdkAdsUnityPlugin.IMobile.IconsShown ? "  (ad icons shown)" : "") + (Wipe.IsCovered ? "  (wiped)" : ""));
+			Console.WriteLine("  views: " + (views.Count == 0 ? "none" : string.Join(", ", views)) + (IMobileSdkAdsUnityPlugin.IMobile.IconsShown ? "  (ad icons shown)" : ""));
+			GhostController ghost = UnityEngine.Object.FindObjectOfType<GhostController>();
+			if (ghost != null) Console.WriteLine("  ghost at " + (Vector2)ghost.transform.position);
+			Transform root = battle.transform.Find("Root"), background = root.Find("Background");
+			SpriteRenderer sky = root.Find("Sky/Sprite").GetComponent<SpriteRenderer>();
+			Console.WriteLine(string.Format("  cameras: main x {0:F2}  background x {1:F2}, {2} clouds  sky {3} {4}", root.Find("MainCamera").position.x,
+				background.position.x, root.Find("Clouds").childCount, sky.sprite == null ? "none" : sky.sprite.name, sky.color));
 			if (views.Contains("Clear"))
 				Console.WriteLine(string.Format("  clear: score {0}  time {1}  highscore {2}  new record {3}", number("View/Clear/ScoreNumber"), number("View/Clear/TimeNumber"),
 					number("View/Clear/HighscoreNumber"), ui.Find("View/Clear/NewIcon").gameObject.activeSelf));
 		}
+		if (Everyplay.PlayedRecordings > videosPlayed) Console.WriteLine("  video: the last recording plays");
+		videosPlayed = Everyplay.PlayedRecordings;
 		if (Graphics.Drawn.Count > 0)
 			Console.WriteLine(string.Format("  drawn: {0} batches, {1} vertices", Graphics.Drawn.Count, Graphics.Drawn.Sum(d => d.vertices.Length)));
 		Graphics.Drawn.Clear();

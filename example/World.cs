@@ -15,7 +15,7 @@ public static class World
 	public static readonly string[] Controllers = { "SplashController", "TitleController", "BattleController", "TestScene1Controller", "TestScene2Controller", "TestScene3Controller" };
 	public static readonly string[] Scenes = { "Splash", "Title", "Battle", "TestScene1", "TestScene2", "TestScene3" };
 	static readonly string[] Layers = { "Player", "Enemy", "Ghost", "Item", "CarryObject", "BreakableBlock", "Ground", "Background" };
-	static GameObject servicesPrefab;
+	static GameObject servicesPrefab, uiPrefab;
 
 	/// <summary>Registers everything; the first controller is the one the main scene starts.</summary>
 	public static void Setup(string assets, string firstController = "TitleController")
@@ -25,11 +25,16 @@ public static class World
 		Engine.SetResourcesFolder(assets);
 		Engine.SetPersistentDataPath(Path.Combine(Path.GetTempPath(), "game-" + Guid.NewGuid().ToString("N")));
 		Directory.CreateDirectory(Application.persistentDataPath);
-		servicesPrefab = Engine.Asset(() => Services(firstController));
 		Prefabs(assets);
-		Engine.RegisterScene("Main", () => { Services(firstController); Build("TestLocateService", null, go => go.AddComponent<TestLocateService>()); });
+		servicesPrefab = Engine.Asset(() => Services(firstController));
+		Engine.RegisterScene("Main", () =>
+		{
+			Services(firstController);
+			Build("TestLocateService", null, go => go.AddComponent<TestLocateService>());
+			Build("TestTaskChainService", null, go => go.AddComponent<TestTaskChainService>());
+		});
 		Engine.RegisterScene("Splash", () => Simple<SplashController>("SplashController"));
-		Engine.RegisterScene("Title", () => Simple<TitleController>("TitleController"));
+		Engine.RegisterScene("Title", () => Simple<TitleController>("TitleController", "TAP TO START"));
 		Engine.RegisterScene("Battle", Battle);
 		for (int n = 1; n <= 3; n++)
 		{
@@ -82,16 +87,18 @@ public static class World
 				("firstController", first), ("mainScene", "Main"));
 			go.AddComponent<TaskChainService>();
 			go.AddComponent<ScenarioService>();
-			Add<GKUIPrefabService>(go, ("GKUIPrefabs", new List<GameObject>()));
+			Add<GKUIPrefabService>(go, ("GKUIPrefabs", new List<GameObject> { uiPrefab }));
 		});
 	}
 
-	static GameObject Simple<T>(string name) where T : Controller
+	/// <summary>A controller with a start button and, if given, a label that can blink.</summary>
+	static GameObject Simple<T>(string name, string label = null) where T : Controller
 	{
 		return Build(name, null, go =>
 		{
 			GameObject ui = Obj("UIRoot", go);
 			Button(ui, "Start");
+			if (label != null) Build("Label", ui, l => { l.AddComponent<UILabel>().text = label; l.AddComponent<BlinkLabelFunction>(); });
 			Add<T>(go, ("uiRoot", ui.AddComponent<UIRoot>()), ("servicesPrefab", servicesPrefab));
 		});
 	}
@@ -125,7 +132,7 @@ public static class World
 			Add<BattleCamera>(camera, ("eyeTargetOffset", 4f), ("backgroundCamera", backgroundCamera));
 			Add<LinkCamera>(Obj("CameraLink", root), ("camera", background.GetComponent<Camera>()));
 			GameObject sky = Obj("Sky", root);
-			Obj("Sprite", sky).AddComponent<SpriteRenderer>();
+			Obj("Sprite", sky).AddComponent<SpriteRenderer>().sprite = new Sprite { name = "daytime" };
 			Add<EnvironmentSpriteController>(sky, ("eveningSprite", new Sprite { name = "evening" }), ("nightSprite", new Sprite { name = "night" }), ("isBackground", true));
 			Add<BattleController>(go, ("stageId", 1), ("playerPrefab", Player()), ("ghostPrefab", Ghost()), ("rootView", root), ("servicesPrefab", servicesPrefab));
 		});
@@ -139,7 +146,7 @@ public static class World
 		effect = Asset(() => Obj("Effect"));
 		for (int n = 1; n <= 16; n++) Stage(n, assets);
 		Stage(1000, assets);
-		Prefab("Battle/Prefabs/UIRoot", UI);
+		uiPrefab = Prefab("Battle/Prefabs/UIRoot", UI);
 		Prefab("Battle/Stage/StaffrollCloud", () => Obj("StaffrollCloud"));
 		Tiles();
 	}

@@ -1,10 +1,6 @@
-using UnityEngine;
-
 /// <summary>
-/// A button of the UI: a disabled one takes no tap and shows its disabled colour.
+/// A button of the UI.
 /// </summary>
-public class UIButtonAnimation : MonoBehaviour
+public class UIButtonAnimation : UIButton
 {
-	public bool isEnabled = true;
-	public Color disabledColor = Color.gray;
 }

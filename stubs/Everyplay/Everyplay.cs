@@ -5,7 +5,7 @@ using System.Collections.Generic;
 public static class Everyplay
 {
 	static bool recording, paused;
-	public static readonly Dictionary<string, object> Metadata = new Dictionary<string, object>();
+	static readonly Dictionary<string, object> Metadata = new Dictionary<string, object>();
 	public static int PlayedRecordings { get; private set; }
 
 	public static bool IsRecordingSupported() { return true; }

@@ -14,3 +14,10 @@ public class UIPanel : MonoBehaviour
 {
 	public float alpha = 1f;
 }
+
+/// <summary>A disabled button takes no tap and shows its disabled colour.</summary>
+public class UIButton : MonoBehaviour
+{
+	public bool isEnabled = true;
+	public Color disabledColor;
+}

@@ -15,11 +15,7 @@ namespace UnityEngine
 		public TextAsset(string text) : this(System.Text.Encoding.UTF8.GetBytes(text)) { }
 	}
 
-	public class Texture2D : Object
-	{
-		public int width, height;
-		public Texture2D(int width, int height) { this.width = width; this.height = height; }
-	}
+	public class Texture2D : Object { }
 
 	public class Sprite : Object { }
 	public class AudioClip : Object
@@ -31,7 +27,6 @@ namespace UnityEngine
 	public static class Resources
 	{
 		public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
-		public static Object Load(string path) { return Load(path, typeof(Object)); }
 
 		/// <summary>What the host registered under the path, else a file of that name (with any
 		/// extension) in the resources folder: text, or a blank placeholder for art and sound.</summary>
@@ -54,7 +49,7 @@ namespace UnityEngine
 				if (file == null) return null;
 			}
 			Object asset;
-			if (type == typeof(Texture2D)) asset = new Texture2D(1, 1);
+			if (type == typeof(Texture2D)) asset = new Texture2D();
 			else if (type == typeof(AudioClip)) asset = new AudioClip();
 			else if (type == typeof(Sprite)) asset = new Sprite();
 			else if (type.IsAssignableFrom(typeof(TextAsset))) asset = new TextAsset(File.ReadAllBytes(file));
@@ -73,15 +68,13 @@ namespace UnityEngine
 	}
 
 	/// <summary>Reads "file://" addresses (and plain paths) from this machine only.</summary>
-	public class WWW : IDisposable
+	public class WWW
 	{
-		public string url { get; private set; }
-		public bool isDone { get { return true; } }
+		string url;
 		public WWW(string url) { this.url = url; }
 		public AssetBundle assetBundle
 		{
 			get { return new AssetBundle { folder = url.StartsWith("file://") ? url.Substring(7) : url }; }
 		}
-		public void Dispose() { }
 	}
 }

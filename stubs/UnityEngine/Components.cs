@@ -11,14 +11,12 @@ namespace UnityEngine
 		public Vector2 velocity;
 		public float mass = 1f;
 		public float gravityScale = 1f;
-		public bool isSleeping;
 		/// <summary>A force acts over one fixed step: it changes the velocity by F / m * dt.</summary>
 		public void AddForce(Vector2 force)
 		{
 			velocity = velocity + force * (Time.fixedDeltaTime / mass);
-			isSleeping = false;
 		}
-		public void Sleep() { velocity = Vector2.zero; isSleeping = true; }
+		public void Sleep() { velocity = Vector2.zero; }
 	}
 
 	public class Collider2D : Behaviour
@@ -31,10 +29,9 @@ namespace UnityEngine
 	public class BoxCollider2D : Collider2D
 	{
 		public Vector2 size = Vector2.one;
-		public Vector2 center;
 		internal override bool Overlaps(Vector2 point, float radius)
 		{
-			Vector3 c = transform.localToWorldMatrix.MultiplyPoint3x4(center);
+			Vector3 c = transform.position;
 			Vector3 s = transform.lossyScale;
 			float hx = System.Math.Abs(size.x * s.x) / 2, hy = System.Math.Abs(size.y * s.y) / 2;
 			float dx = System.Math.Max(System.Math.Abs(point.x - c.x) - hx, 0);
@@ -50,7 +47,6 @@ namespace UnityEngine
 		public Collision2D(Collider2D other) { collider = other; }
 		public GameObject gameObject { get { return collider.gameObject; } }
 		public Transform transform { get { return collider.transform; } }
-		public Rigidbody2D rigidbody { get { return collider.rigidbody2D; } }
 	}
 
 	public static class Physics2D
@@ -79,18 +75,15 @@ namespace UnityEngine
 	public class MeshFilter : Component
 	{
 		public Mesh mesh;
-		public Mesh sharedMesh { get { return mesh; } set { mesh = value; } }
+		public Mesh sharedMesh { get { return mesh; } }
 	}
 
-	public class MeshCollider : Collider2D
-	{
-		public Mesh sharedMesh;
-	}
+	public class MeshCollider : Collider2D { }
 
 	/// <summary>Keeps the parameters and triggers it was given, and the state it was told to play.</summary>
 	public class Animator : Behaviour
 	{
-		public readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
+		readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
 		public readonly List<string> triggers = new List<string>();
 		public string playing;
 		public void SetBool(string name, bool value) { parameters[name] = value; }

@@ -1,6 +1,8 @@
-// Stand-in only: the host's handle on the engine stand-in. Nothing of the project calls it; a
-// host (the example, the tests) registers scenes, prefabs, layers and the resources folder, sets
-// the input and steps frames, as the engine itself would.
+// Stand-in for the Unity engine's Time, Input, KeyCode, Screen, Debug, LayerMask, AsyncOperation,
+// Application and RenderSettings (UnityEngine), and the host's handle on the engine stand-in
+// (Engine). Nothing of the project calls Engine; a host (the example, the tests) registers
+// scenes, prefabs, layers and the resources folder, sets the input and steps frames, as the
+// engine itself would.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -14,6 +16,7 @@ namespace UnityEngine
 		static List<GameObject> objects = new List<GameObject>();
 		static List<Coroutine> coroutines = new List<Coroutine>();
 		static List<KeyValuePair<float, Action>> timers = new List<KeyValuePair<float, Action>>();
+		static List<Object> doomed = new List<Object>();
 		static List<KeyValuePair<string, AsyncOperation>> pendingScenes = new List<KeyValuePair<string, AsyncOperation>>();
 		static Dictionary<string, Action> scenes = new Dictionary<string, Action>();
 		internal static Dictionary<string, Object> resources = new Dictionary<string, Object>();
@@ -31,7 +34,7 @@ namespace UnityEngine
 				go.destroyed = true;
 				foreach (Component c in go.components) c.destroyed = true;
 			}
-			objects.Clear(); coroutines.Clear(); timers.Clear(); pendingScenes.Clear(); scenes.Clear();
+			objects.Clear(); coroutines.Clear(); timers.Clear(); doomed.Clear(); pendingScenes.Clear(); scenes.Clear();
 			resources.Clear(); layers.Clear(); Log.Clear(); Graphics.Drawn.Clear();
 			layers["Default"] = 0;
 			resourcesFolder = null;
@@ -106,13 +109,14 @@ namespace UnityEngine
 			Input.mousePosition = new Vector3(x, y, 0);
 		}
 		public static void PressKey(KeyCode key) { Input.keysDown.Add(key); }
-		public static void SetScreen(int width, int height) { Screen.width = width; Screen.height = height; }
 
 		// ---- the frame ---------------------------------------------------------------------
-		/// <summary>Runs one frame of dt seconds: scene loads, Start, FixedUpdate, Update,
-		/// invokes and coroutines, LateUpdate, then the destructions that are due.</summary>
+		/// <summary>Runs one frame of dt seconds: what the host destroyed between frames, scene
+		/// loads, Start, FixedUpdate (not while time stands still), Update, invokes and coroutines,
+		/// LateUpdate, then the destructions that are due.</summary>
 		public static void Step(float dt)
 		{
+			DestroyDoomed();
 			Time.Advance(dt);
 			foreach (var load in pendingScenes.ToList())
 			{
@@ -121,7 +125,7 @@ namespace UnityEngine
 				load.Value.isDone = true;
 			}
 			foreach (Behaviour b in Behaviours()) if (!b.started && IsLive(b)) { b.started = true; Call(b, "Start", null); }
-			Broadcast("FixedUpdate");
+			if (Time.timeScale > 0) Broadcast("FixedUpdate");
 			Broadcast("Update");
 			foreach (var timer in timers.ToList())
 				if (timer.Key <= Time.time) { timers.Remove(timer); timer.Value(); }
@@ -133,14 +137,15 @@ namespace UnityEngine
 				Advance(co);
 			}
 			Broadcast("LateUpdate");
+			DestroyDoomed();
 			Input.EndFrame();
 		}
 
-		/// <summary>Runs frames of dt until the given time has passed.</summary>
+		/// <summary>Runs frames of dt until the given real time has passed.</summary>
 		public static void Run(float seconds, float dt = 1f / 30f)
 		{
-			float end = Time.time + seconds - dt * 0.01f;
-			while (Time.time < end) Step(dt);
+			float end = Time.realtimeSinceStartup + seconds - dt * 0.01f;
+			while (Time.realtimeSinceStartup < end) Step(dt);
 		}
 
 		/// <summary>Sends a message to every live behaviour, as the engine does each frame.</summary>
@@ -246,7 +251,7 @@ namespace UnityEngine
 			After(time, () => { if (owner) Call(owner, name, null); });
 		}
 		/// <summary>Runs an action once the given seconds of game time have passed.</summary>
-		public static void After(float seconds, Action action)
+		static void After(float seconds, Action action)
 		{
 			timers.Add(new KeyValuePair<float, Action>(Time.time + seconds, action));
 		}
@@ -260,10 +265,17 @@ namespace UnityEngine
 		}
 
 		// ---- destruction -------------------------------------------------------------------
+		/// <summary>Destroy: the object goes at the end of the frame in which it is due.</summary>
 		internal static void DestroyLater(Object obj, float t)
 		{
 			if (!obj) return;
-			After(t, () => DestroyNow(obj));
+			if (t <= 0) doomed.Add(obj); else After(t, () => doomed.Add(obj));
+		}
+		static void DestroyDoomed()
+		{
+			List<Object> due = doomed.ToList();
+			doomed.Clear();
+			foreach (Object obj in due) DestroyNow(obj);
 		}
 		internal static void DestroyNow(Object obj)
 		{
@@ -327,7 +339,7 @@ namespace UnityEngine
 				if (c is Transform || c.destroyed) continue;
 				Component cc = copy.AddRaw(c.GetType());
 				map[c] = cc;
-				if (c is Behaviour && !((Behaviour)c).enabled) Set(cc, "isEnabled", false);
+				if (c is Behaviour && !((Behaviour)c).enabled) Set(cc, "enabledSelf", false);
 			}
 			foreach (Transform child in source.transform)
 			{
@@ -380,22 +392,24 @@ namespace UnityEngine
 		}
 	}
 
+	/// <summary>Game time follows timeScale; real time does not.</summary>
 	public static class Time
 	{
+		public static float timeScale = 1f;
 		public static float deltaTime { get; private set; }
 		public static float fixedDeltaTime { get; private set; }
 		public static float time { get; private set; }
 		public static float realtimeSinceStartup { get; private set; }
-		internal static void Reset() { deltaTime = fixedDeltaTime = time = realtimeSinceStartup = 0; }
+		internal static void Reset() { deltaTime = fixedDeltaTime = time = realtimeSinceStartup = 0; timeScale = 1f; }
 		internal static void Advance(float dt)
 		{
-			deltaTime = fixedDeltaTime = dt;
-			time += dt;
+			deltaTime = fixedDeltaTime = dt * timeScale;
+			time += deltaTime;
 			realtimeSinceStartup += dt;
 		}
 	}
 
-	public enum KeyCode { None, Escape, Home, Menu, Space, Return }
+	public enum KeyCode { Escape, Home, Menu }
 
 	public static class Input
 	{

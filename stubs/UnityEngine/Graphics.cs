@@ -62,7 +62,6 @@ namespace UnityEngine
 		public int[] triangles;
 		public Material material;
 		public Matrix4x4 matrix;
-		public int layer;
 	}
 
 	public static class Graphics
@@ -73,7 +72,7 @@ namespace UnityEngine
 		public static void DrawMesh(Mesh mesh, Matrix4x4 matrix, Material material, int layer) { Record(mesh, matrix, material, layer); }
 		static void Record(Mesh mesh, Matrix4x4 matrix, Material material, int layer)
 		{
-			Drawn.Add(new DrawCall { vertices = mesh.vertices, colors = mesh.colors, triangles = mesh.triangles, material = material, matrix = matrix, layer = layer });
+			Drawn.Add(new DrawCall { vertices = mesh.vertices, colors = mesh.colors, triangles = mesh.triangles, material = material, matrix = matrix });
 		}
 	}
 }

@@ -46,7 +46,7 @@ public class iTween : MonoBehaviour
 	void Update()
 	{
 		elapsed += Time.deltaTime;
-		float t = Mathf.Clamp01(elapsed / time);
+		float t = Mathf.Clamp(elapsed / time, 0f, 1f);
 		float eased = ease == EaseType.linear ? t : (t >= 1f ? 1f : 1f - Mathf.Pow(2f, -10f * t));
 		Value = from + (to - from) * eased;
 		if (t < 1f) return;

@@ -53,6 +53,7 @@ namespace Tests
 		{
 			Start(1);
 			Contact("Player(Clone)", "Score1");
+			Contact("Player(Clone)", "Score1");
 			Contact("Player(Clone)", "Score2");
 			Engine.Step(0.03f);
 			Contact("Player(Clone)", "Star1");
@@ -153,7 +154,8 @@ namespace Tests
 		public void J18_Retry_PlaysTheStageAgain()
 		{
 			Start(2);
-			GameOver();
+			Player.transform.position = new Vector3(20, -5, 0);
+			Engine.Run(1.1f);
 			Engine.Click("BattleController/Root/UIRoot/View/Gameover", "OnTapRetry");
 			Assert.False(IMobileSdkAdsUnityPlugin.IMobile.IconsShown);
 			Assert.True(Wipe.IsCovered);
@@ -162,6 +164,8 @@ namespace Tests
 			Assert.Equal("evening", Game.Environment);
 			Assert.False(Shown("Gameover"));
 			Assert.Equal("60", Number("Dashboard/TimeFrame/TimeNumber"));
+			Engine.Run(1f);
+			Assert.Equal(BattleController.StateType.Play, Game.State);
 		}
 
 		[Fact]

@@ -33,7 +33,7 @@ namespace Tests
 			Start(2);
 			GameObject a = Find("BalanceA"), b = Find("BalanceB");
 			float ya = a.transform.position.y, yb = b.transform.position.y;
-			Player.transform.position = a.transform.position + Vector3.up;
+			Player.transform.position = a.transform.position + new Vector3(0, 1, 0);
 			for (int i = 0; i < 30; i++) { Contact(Player.gameObject, a); Engine.Step(0.1f); }
 			// Never lower than its height property (2) allows.
 			Assert.Equal(ya - 2f, a.transform.position.y, 3);
@@ -108,7 +108,7 @@ namespace Tests
 			Assert.True(sensor.IsColliding());
 			Assert.False(sensor.IsOnIce());
 			var ice = Find("Ice");
-			Player.transform.position = ice.transform.position + Vector3.up;
+			Player.transform.position = ice.transform.position + new Vector3(0, 1, 0);
 			Assert.True(sensor.IsOnIce());
 			Player.transform.position = new Vector3(20.5f, 5f, 0);
 			Assert.False(sensor.IsColliding());

@@ -17,7 +17,7 @@ namespace Tests
 			Assert.Equal(6f, Body.velocity.x, 3);
 			Tap();
 			Assert.Equal(24f, Body.velocity.y, 3);
-			Assert.Equal(1, Engine.Live().Count(g => g.name == "Effect(Clone)" && g.transform.position == Player.transform.position));
+			Assert.Equal(1, Engine.Live().Count(g => g.name == "Effect(Clone)" && g.transform.position.Equals(Player.transform.position)));
 			Land();
 			Engine.SetTouch(true, 100, 100);
 			Engine.Run(0.3f);
@@ -75,7 +75,7 @@ namespace Tests
 		{
 			Start(1);
 			var box = Find("Box");
-			box.transform.position = Player.transform.position + Vector3.up;
+			box.transform.position = Player.transform.position + new Vector3(0, 1, 0);
 			Contact(Player.gameObject, box);
 			Engine.Run(1.1f);
 			Assert.False(box);

@@ -53,8 +53,8 @@ namespace Tests.Live2D
 		public void J2_SetParameterAndUpdate_DeformsDrawsInOrderAndFlagsOutside()
 		{
 			var model = Load();
-			model.setTexture(0, new Texture2D(1, 1));
-			model.setTexture(1, new Texture2D(1, 1));
+			model.setTexture(0, new Texture2D());
+			model.setTexture(1, new Texture2D());
 			model.setParamFloat("PARAM_ANGLE", 30);
 			Assert.Equal(30f, model.getParamFloat("PARAM_ANGLE"));
 			model.setParamFloat("PARAM_ANGLE", 50);
@@ -94,8 +94,8 @@ namespace Tests.Live2D
 		public void J3_Draw_BatchesConsecutiveMeshesOfOneTexture()
 		{
 			var model = Load();
-			var t0 = new Texture2D(1, 1);
-			var t1 = new Texture2D(1, 1);
+			var t0 = new Texture2D();
+			var t1 = new Texture2D();
 			model.setTexture(0, t0);
 			model.setTexture(1, t1);
 			model.setParamFloat("PARAM_ANGLE", -10);

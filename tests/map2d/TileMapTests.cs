@@ -103,7 +103,7 @@ namespace Tests
 			map.transform.localPosition = new Vector3(100, 0, 0);
 			Assert.Equal(100f, map.Width());
 			Assert.Equal(60f, map.Height());
-			Assert.Equal(new Vector3(140, 60, 0), map.TileToWorldMatrix().MultiplyPoint3x4(new Vector3(2, 3)));
+			Assert.Equal(new Vector3(140, 60, 0), map.TileToWorldMatrix().MultiplyPoint3x4(new Vector3(2, 3, 0)));
 		}
 	}
 }
