@@ -18,14 +18,14 @@ public class FellableEnemyController : MonoBehaviour {
                     break;
                 }
             }
-            DestroyAnimation destroy = col.gameObject.GetComponent<DestroyAnimation>();
+            DestroyAnimation destroy = headObj.GetComponent<DestroyAnimation>();
             if (destroy != null)
             {
                 destroy.Destroy();
             }
             else
             {
-                Destroy(col.gameObject);
+                Destroy(headObj);
             }
             return true;
         }

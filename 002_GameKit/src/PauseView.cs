@@ -7,8 +7,15 @@ public class PauseView : MonoBehaviour
         return uiRoot.Find("View/Pause").GetComponent<PauseView>();
     }
 
+    /// <summary>Time stands still while the view is shown.</summary>
+    void OnEnable()
+    {
+        Time.timeScale = 0f;
+    }
+
     public void OnTapResume()
     {
+        Time.timeScale = 1f;
         BattleController.Instance.Unpause();
         gameObject.SetActive(false);
     }

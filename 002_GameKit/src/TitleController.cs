@@ -1,7 +1,7 @@
 using GameKit;
 
 /// <summary>
-/// The title: it shows its UI, and its start button starts the battle at its stage.
+/// The title: it shows its UI and uncovers the screen, and its start button starts the battle at its stage.
 /// </summary>
 public class TitleController : Controller
 {
@@ -19,6 +19,7 @@ public class TitleController : Controller
 	public override void OnLSResume()
 	{
 		uiRoot.gameObject.SetActive(true);
+		Wipe.WipeOut();
 	}
 
 	public override void OnLSStop()

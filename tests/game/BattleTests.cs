@@ -93,6 +93,10 @@ namespace Tests
 			Engine.Run(2.5f);
 			Assert.NotNull(GameObject.Find("SplashController/UIRoot"));
 			Assert.Null(GameObject.Find("BattleController"));
+			Assert.False(Wipe.IsCovered);
+			Engine.Run(2.5f);
+			Assert.NotNull(GameObject.Find("TitleController/UIRoot"));
+			Assert.Null(GameObject.Find("SplashController/UIRoot"));
 		}
 
 		[Theory]
@@ -122,18 +126,22 @@ namespace Tests
 		[InlineData("back")]
 		[InlineData("button")]
 		[InlineData("app")]
-		public void J17_Pause_ShowsThePauseViewAndResumes(string way)
+		public void J17_Pause_StopsTimeAndResumes(string way)
 		{
 			Start(1);
+			Contact("Player(Clone)", "GrowItem");
 			if (way == "back") { Engine.PressKey(KeyCode.Escape); Engine.Step(0.03f); }
 			else if (way == "button") Engine.Click("BattleController/Root/UIRoot/Dashboard", "OnTapPause");
 			else Engine.Broadcast("OnApplicationPause", true);
 			Assert.Equal(BattleController.StateType.Pause, Game.State);
 			Assert.True(Shown("Pause"));
 			Assert.True(Everyplay.IsPaused());
+			// The three ways share the pause from here on: one of them follows it through.
+			if (way != "back") return;
 			string time = Number("Dashboard/TimeFrame/TimeNumber");
-			Engine.Run(5f);
+			Engine.Run(6f);
 			Assert.Equal(time, Number("Dashboard/TimeFrame/TimeNumber"));
+			Assert.True(Player.isGrowing());
 			Engine.Click("BattleController/Root/UIRoot/View/Pause", "OnTapResume");
 			Assert.False(Shown("Pause"));
 			Assert.Equal(BattleController.StateType.Play, Game.State);
@@ -176,6 +184,7 @@ namespace Tests
 			Engine.Click("BattleController/Root/UIRoot/View/Gameover", "OnTapHome");
 			Engine.Run(1f);
 			Assert.NotNull(GameObject.Find("TitleController/UIRoot"));
+			Assert.False(Wipe.IsCovered);
 			Assert.Null(GameObject.Find("BattleController"));
 			Engine.Click("TitleController", "OnTapStart");
 			Engine.Run(0.5f);
@@ -188,12 +197,15 @@ namespace Tests
 		public void J18_Next_GoesToTheNextStageAndAfterSixteenTheStaffRoll(int stage, string environment)
 		{
 			Start(stage);
+			GameObject block = Find("Block(Clone)");
 			Contact("Player(Clone)", "Goal");
 			Engine.Run(1.1f);
 			Engine.Click("BattleController/Root/UIRoot/View/Clear", "OnTapNext");
 			Engine.Run(0.2f);
 			Assert.Equal(environment, Game.Environment);
 			Assert.Equal(BattleController.StateType.Play, Game.State);
+			// Stage 1's blocks are pooled, and the next stage takes them back.
+			Assert.Equal(stage == 1, block && block.activeInHierarchy);
 		}
 
 		[Fact]

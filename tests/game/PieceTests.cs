@@ -79,7 +79,10 @@ namespace Tests
 		{
 			Start(1);
 			var enemy = Find("Enemy");
-			Contact(Find("Box"), enemy);
+			// The box hits a part of the enemy: the whole enemy goes.
+			var part = World.Obj("Part", enemy, "Enemy");
+			part.AddComponent<BoxCollider2D>();
+			Contact(Find("Box"), part);
 			Engine.Run(0.6f);
 			Assert.False(enemy);
 		}

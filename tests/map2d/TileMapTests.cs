@@ -10,14 +10,15 @@ namespace Tests
 		public const string Tmx = @"<?xml version=""1.0""?>
 <map width=""5"" height=""3"" tilewidth=""32"" tileheight=""32"">
  <properties><property name=""ambientLight"" value=""0.5""/><property name=""playerX"" value=""1""/></properties>
- <tileset firstgid=""1"" tilecount=""5"">
+ <tileset firstgid=""1"" tilecount=""6"">
   <tile id=""0""><properties><property name=""prefab"" value=""Block""/><property name=""colliderLayerName"" value=""Ground""/></properties></tile>
   <tile id=""1""><properties><property name=""prefab"" value=""Block""/><property name=""colliderLayerName"" value=""Ground""/><property name=""colliderScaleY"" value=""0.5""/></properties></tile>
   <tile id=""2""><properties><property name=""prefab"" value=""Coin""/><property name=""pool"" value=""true""/></properties></tile>
   <tile id=""3""><properties><property name=""prefab"" value=""Block""/><property name=""colliderLayerName"" value=""Ground""/><property name=""colliderMaterial"" value=""Ice""/></properties></tile>
   <tile id=""4""><properties><property name=""prefab"" value=""Block""/><property name=""colliderLayerName"" value=""Water""/></properties></tile>
+  <tile id=""5""><properties><property name=""prefab"" value=""Block""/><property name=""colliderLayerName"" value=""Ground""/><property name=""colliderIsTrigger"" value=""true""/></properties></tile>
  </tileset>
- <layer name=""ground""><data>3,3,0,0,0,
+ <layer name=""ground""><data>3,3,0,1,6,
 1,0,1,5,0,
 1,1,2,1,4</data><object gid=""1"" name=""Ignored"" x=""0"" y=""32""/></layer>
  <objectgroup name=""objects"">
@@ -52,14 +53,15 @@ namespace Tests
 			// Bottom row (0) and the row above it; 20 units a tile, at the cell's centre.
 			Assert.Contains(new Vector3(10, 10, 0), blocks);
 			Assert.Contains(new Vector3(50, 30, 0), blocks);
-			Assert.Equal(8, blocks.Count);
+			Assert.Equal(10, blocks.Count);
 			Assert.Equal(2, ground.Cast<Transform>().Count(t => t.name == "Coin(Clone)"));
 
 			var colliders = ground.Cast<Transform>().Where(t => t.name == "collider")
 				.Select(t => (t.localPosition.x, t.localPosition.y, t.GetComponent<BoxCollider2D>())).ToList();
 			// Bottom row: one run of two alike tiles, then a new box where the height and the
-			// material differ; the row above has a gap, then another layer.
-			Assert.Equal(7, colliders.Count);
+			// material differ; the row above has a gap, then another layer; the top row's trigger
+			// tile ends its run.
+			Assert.Equal(9, colliders.Count);
 			var bottom = colliders.Where(c => c.y == 10).OrderBy(c => c.x).ToList();
 			Assert.Equal(new[] { 20f, 50f, 70f, 90f }, bottom.Select(c => c.x));
 			Assert.Equal(new Vector2(40, 20), bottom[0].Item3.size);
@@ -67,6 +69,7 @@ namespace Tests
 			Assert.NotNull(bottom[3].Item3.sharedMaterial);
 			Assert.Equal(8, bottom[0].Item3.gameObject.layer);
 			Assert.Equal(3, colliders.Count(c => c.y == 30));
+			Assert.Equal(new[] { false, true }, colliders.Where(c => c.y == 50).OrderBy(c => c.x).Select(c => c.Item3.isTrigger));
 
 			// Objects: named, grouped by type, with their properties; none from the tile layer.
 			Assert.Null(ground.Find("Ignored"));

@@ -193,6 +193,7 @@ namespace Map2D {
 					c.Layer = bufferTiles [tileX, tileZ].ColliderLayerName;
 					c.ScaleY = bufferTiles [tileX, tileZ].ColliderScale.y;
 					c.Material = bufferTiles [tileX, tileZ].ColliderMaterial;
+					c.IsTrigger = bufferTiles [tileX, tileZ].ColliderIsTrigger;
 
 					//コライダーのバッチを作る
 					if (currentBatch == null) {
@@ -237,6 +238,7 @@ namespace Map2D {
 						// with units 20 is 60 wide.
 						boxCollider.size = new Vector2 (units * (batch.End - batch.Begin), units * batch.ScaleY);
 						boxCollider.sharedMaterial = batch.Material;
+						boxCollider.isTrigger = batch.IsTrigger;
 					}
 				}
 				colliderBatchList.Clear ();
@@ -383,6 +385,7 @@ namespace Map2D {
 			public string Layer;
 			public float ScaleY;
 			public PhysicsMaterial2D Material;
+			public bool IsTrigger;
 
 			/// <summary>
 			/// ScaleY is compared exactly, so rows merge only when heights are identical.
@@ -391,6 +394,7 @@ namespace Map2D {
 				return (Layer == col.Layer
 				&& ScaleY == col.ScaleY
 				&& Material == col.Material
+				&& IsTrigger == col.IsTrigger
 				&& End >= col.Begin);
 			}
 
