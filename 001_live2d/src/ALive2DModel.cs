@@ -43,6 +43,11 @@ namespace live2d
 			return modelContext.getParamFloat(getParamIndex(paramId));
 		}
 
+		internal float getParamDefault(string paramId)
+		{
+			return modelContext.getParamDefault(getParamIndex(paramId));
+		}
+
 		public void setParamFloat(string paramId, float value)
 		{
 			modelContext.setParamFloat(getParamIndex(paramId), value);
@@ -58,11 +63,6 @@ namespace live2d
 			{
 				modelContext.setPartsOpacity(index, opacity);
 			}
-		}
-
-		public float getPartsOpacity(string partsId)
-		{
-			return modelContext.getPartsOpacity(modelContext.getPartsDataIndex(PartsDataID.getID(partsId)));
 		}
 
 		public float getCanvasWidth()
@@ -89,6 +89,7 @@ namespace live2d
 	/// </summary>
 	public class Live2DModelUnity : ALive2DModel
 	{
+		private const string TextureShader = "Unlit/Transparent";
 		private DrawBatcher drawBatcher = new DrawBatcher();
 
 		/// <summary>
@@ -110,7 +111,9 @@ namespace live2d
 
 		public void setTexture(int textureNo, Texture2D texture)
 		{
-			drawBatcher.SetMaterial(textureNo, new Material(texture));
+			Material material = new Material(Shader.Find(TextureShader));
+			material.mainTexture = texture;
+			drawBatcher.SetMaterial(textureNo, material);
 		}
 
 		public void setMatrix(Matrix4x4 matrix)

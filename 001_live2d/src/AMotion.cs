@@ -21,11 +21,6 @@ namespace live2d
 			fadeOutMsec = msec;
 		}
 
-		public int getFadeIn()
-		{
-			return fadeInMsec;
-		}
-
 		public int getFadeOut()
 		{
 			return fadeOutMsec;
@@ -49,7 +44,6 @@ namespace live2d
 			if (motionQueueEnt.StartTimeMSec < 0)
 			{
 				motionQueueEnt.StartTimeMSec = time;
-				motionQueueEnt.LoopStartTimeMSec = time;
 				int duration = getDurationMSec();
 				if (motionQueueEnt.FadeOutTimeMSec < 0 && duration > 0)
 				{
@@ -117,11 +111,6 @@ namespace live2d
 				}
 			}
 			return updated;
-		}
-
-		public bool isFinished()
-		{
-			return motions.Count == 0;
 		}
 	}
 }

@@ -20,7 +20,6 @@ namespace live2d
 	/// </summary>
 	internal class IDrawContext
 	{
-		internal IDrawData srcPtr;
 		internal bool[] paramOutside = new bool[1];
 		internal int interpolatedDrawOrder;
 		internal float interpolatedOpacity = 1f;
@@ -29,7 +28,6 @@ namespace live2d
 
 		internal IDrawContext(IDrawData src)
 		{
-			srcPtr = src;
 		}
 	}
 
@@ -43,13 +41,9 @@ namespace live2d
 		protected float baseBlue = 1f;
 		protected float baseAlpha = 1f;
 
-		public virtual void setupDraw()
-		{
-		}
+		public abstract void setupDraw();
 
-		public virtual void setCurrentDDID(DrawDataID id)
-		{
-		}
+		public abstract void setCurrentDDID(DrawDataID id);
 
 		public abstract void drawTexture(int textureNo, int indexCount, ushort[] indexArray, float[] vertexArray, float[] uvArray, float opacity, int colorType);
 	}

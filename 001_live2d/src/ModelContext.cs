@@ -19,6 +19,7 @@ namespace live2d
 
 		private List<ParamID> paramIds = new List<ParamID>();
 		private List<float> paramValues = new List<float>();
+		private List<float> paramDefaults = new List<float>();
 		private List<float> paramMins = new List<float>();
 		private List<float> paramMaxs = new List<float>();
 		private List<bool> paramChanged = new List<bool>();
@@ -136,7 +137,10 @@ namespace live2d
 			dp.setupDraw();
 			foreach (int i in drawOrder)
 			{
-				drawDataList[i].draw(dp, this, drawContextList[i]);
+				if (drawContextList[i].available)
+				{
+					drawDataList[i].draw(dp, this, drawContextList[i]);
+				}
 			}
 		}
 
@@ -144,6 +148,7 @@ namespace live2d
 		{
 			paramIds.Add(id);
 			paramValues.Add(value);
+			paramDefaults.Add(value);
 			paramMins.Add(min);
 			paramMaxs.Add(max);
 			paramChanged.Add(true);
@@ -192,6 +197,14 @@ namespace live2d
 				paramValues[index] = value;
 				paramChanged[index] = true;
 			}
+		}
+
+		/// <summary>
+		/// The value the parameter had when it was added: the model's default.
+		/// </summary>
+		internal float getParamDefault(int index)
+		{
+			return paramDefaults[index];
 		}
 
 		internal float getParamMin(int index)
@@ -251,11 +264,6 @@ namespace live2d
 		internal void setPartsOpacity(int index, float opacity)
 		{
 			partsOpacity[index] = opacity;
-		}
-
-		internal float getPartsOpacity(int index)
-		{
-			return partsOpacity[index];
 		}
 	}
 }

@@ -19,9 +19,21 @@ namespace live2d
 			Console.Write(string.Format(format, args));
 		}
 
+		/// <summary>
+		/// Each %s of the message takes the next argument.
+		/// </summary>
 		internal static void error(string message, params object[] args)
 		{
-			Console.Error.WriteLine(message + (args.Length > 0 ? " " + string.Join(", ", args) : ""));
+			foreach (object arg in args)
+			{
+				int at = message.IndexOf("%s");
+				if (at < 0)
+				{
+					break;
+				}
+				message = message.Substring(0, at) + arg + message.Substring(at + 2);
+			}
+			Console.Error.WriteLine(message);
 		}
 	}
 

@@ -46,11 +46,15 @@ namespace UnityEngine
 		public Matrix4x4 transform;
 	}
 
+	public class Shader : Object
+	{
+		public static Shader Find(string name) { return new Shader { name = name }; }
+	}
+
 	public class Material : Object
 	{
 		public Texture2D mainTexture;
-		public Material() { }
-		public Material(Texture2D texture) { mainTexture = texture; }
+		public Material(Shader shader) { }
 		public bool SetPass(int pass) { Graphics.activeMaterial = this; return true; }
 	}
 

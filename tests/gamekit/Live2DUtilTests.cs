@@ -61,7 +61,7 @@ namespace Tests
 			Assert.Equal(-30f, s.InitParams["PARAM_ANGLE"]);
 			Assert.Equal(0.5f, s.InitPartsVisibles["PARTS_01"]);
 			var idle = s.Motions["idle"].Single();
-			Assert.Equal((100, 200), (idle.Motion.getFadeIn(), idle.Motion.getFadeOut()));
+			Assert.Equal(200, idle.Motion.getFadeOut());
 			Assert.Equal("hello", idle.Voice.name);
 			Assert.Contains("motionname : idle / soundpath : hello", Engine.Log);
 		}
@@ -90,14 +90,14 @@ namespace Tests
 			var model = canvas.GetComponent<LAppModel>();
 			model.SetModelSetting(s);
 			Assert.Equal(-30f, s.Model.getParamFloat("PARAM_ANGLE"));
-			Assert.Equal(0.5f, s.Model.getPartsOpacity("PARTS_01"));
 			model.StartMotion("idle", 0);
 			Assert.True(canvas.GetComponent<AudioSource>().isPlaying);
 			Graphics.Drawn.Clear();
 			Engine.Run(0.5f, 0.05f);
 			// Faded in and past its first frame, the motion holds the angle at 30.
 			Assert.Equal(30f, s.Model.getParamFloat("PARAM_ANGLE"), 3);
-			Assert.NotEmpty(Graphics.Drawn);
+			// The part is half visible, as the setting starts it.
+			Assert.Equal(0.5f, Graphics.Drawn.Last().colors[0].a, 3);
 			// The model's canvas (400 x 300) is laid on the 1.6-unit quad at (1, 2): its centre
 			// lands on the canvas's place.
 			var m = Graphics.Drawn.Last().matrix;

@@ -78,10 +78,17 @@ namespace Tests.Live2D
 			queue.updateParam(model);
 			UtSystem.setUserTimeMSec(50);
 			queue.updateParam(model);
-			// Half weight: 4 -> 7, 4 + 1, 4 * 2.
+			// Half weight, from 4 toward 10, 4 + 2 and 4 * 3.
 			Assert.Equal(7f, model.getParamFloat("S"), 3);
 			Assert.Equal(5f, model.getParamFloat("A"), 3);
 			Assert.Equal(8f, model.getParamFloat("M"), 3);
+			// At full weight, frame after frame, each holds its target: nothing compounds.
+			for (int t = 100; t <= 300; t += 100)
+			{
+				UtSystem.setUserTimeMSec(t);
+				queue.updateParam(model);
+			}
+			Assert.Equal((10f, 6f, 12f), (model.getParamFloat("S"), model.getParamFloat("A"), model.getParamFloat("M")));
 		}
 
 		[Fact]

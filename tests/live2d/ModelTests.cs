@@ -19,7 +19,6 @@ namespace Tests.Live2D
 			Assert.Equal(0, ctx.getParamIndex(ParamID.getID("PARAM_ANGLE")));
 			Assert.Equal(-30f, ctx.getParamMin(0));
 			Assert.Equal(30f, ctx.getParamMax(0));
-			Assert.Equal(1f, model.getPartsOpacity("PARTS_01"));
 			// The rotation deformer is the warp's target, so it comes first.
 			Assert.Equal(0, ctx.getBaseDataIndex(BaseDataID.getID("ROT")));
 			Assert.Equal(1, ctx.getBaseDataIndex(BaseDataID.getID("WARP")));
@@ -91,6 +90,25 @@ namespace Tests.Live2D
 		}
 
 		[Fact]
+		public void J2_MeshOnADeformerOutsideItsKeys_IsNotDrawn()
+		{
+			float[] square = { 0, 0, 1, 0, 1, 1, 0, 1 };
+			var model = Live2DModelUnity.loadModel(ModelWriter.Model(new[] { ModelWriter.Param("PARAM_ANGLE", -30, 30, 0) },
+				ModelWriter.Part("P", true,
+					new[] { ModelWriter.Rotation("ROT", "DST_BASE", ModelWriter.Pivots(("PARAM_ANGLE", new float[] { -10, 10 })), ModelWriter.State(0, 0, 1, 1, 0), ModelWriter.State(0, 0, 1, 1, 0)) },
+					new[] { ModelWriter.Mesh("M", "ROT", 0, ModelWriter.Pivots(), new[] { 500 }, new[] { 1f }, square, square) })));
+			model.setTexture(0, new Texture2D());
+			foreach (var (angle, batches) in new[] { (0f, 1), (30f, 0) })
+			{
+				model.setParamFloat("PARAM_ANGLE", angle);
+				model.update();
+				Graphics.Drawn.Clear();
+				model.draw();
+				Assert.Equal(batches, Graphics.Drawn.Count);
+			}
+		}
+
+		[Fact]
 		public void J3_Draw_BatchesConsecutiveMeshesOfOneTexture()
 		{
 			var model = Load();
@@ -122,8 +140,8 @@ namespace Tests.Live2D
 		public void DrawBatcher_SplitsOnEveryTextureChange()
 		{
 			var batcher = new DrawBatcher();
-			batcher.SetMaterial(0, new Material());
-			batcher.SetMaterial(1, new Material());
+			batcher.SetMaterial(0, new Material(null));
+			batcher.SetMaterial(1, new Material(null));
 			float[] v = { 0, 0, 1, 0, 1, 1 };
 			ushort[] idx = { 0, 1, 2 };
 			Graphics.Drawn.Clear();

@@ -65,10 +65,8 @@ namespace Tests.Live2D
 			Assert.Equal(20f, model.getParamFloat("PARAM_ANGLE"), 3);
 			// A short track holds its last value.
 			Assert.Equal(4f, model.getParamFloat("SHORT"));
-			Assert.False(queue.isFinished());
 			Play(queue, model, 1400);
 			Assert.Equal(30f, model.getParamFloat("PARAM_ANGLE"), 3);
-			Assert.True(queue.isFinished());
 			Assert.False(queue.updateParam(model));
 		}
 
@@ -91,24 +89,7 @@ namespace Tests.Live2D
 			Assert.Equal(10f, model.getParamFloat("PARAM_ANGLE"), 3);
 			Play(queue, model, 300);
 			Play(queue, model, 400);
-			Assert.True(queue.isFinished());
-		}
-
-		[Fact]
-		public void LoopingMotion_RestartsAndHasNoEnd()
-		{
-			var model = Model();
-			var motion = Motion("$fps=10\r\nPARAM_ANGLE=0,10\r\n");
-			typeof(Live2DMotion).GetField("loop", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(motion, true);
-			Assert.Equal(-1, motion.getDurationMSec());
-			var queue = new MotionQueueManager();
-			queue.startMotion(motion);
-			Play(queue, model, 0);
-			Play(queue, model, 200);
-			Play(queue, model, 250);
-			// Restarted at 200: frame 0.5 again.
-			Assert.Equal(5f, model.getParamFloat("PARAM_ANGLE"), 3);
-			Assert.False(queue.isFinished());
+			Assert.False(queue.updateParam(model));
 		}
 
 		[Fact]

@@ -6,7 +6,8 @@ namespace live2d
 {
 	/// <summary>
 	/// An expression: { "fade_in", "fade_out", "params": [{ "id", "val", "calc": "set" | "add" | "mult" }] }.
-	/// Played as a motion, it sets, adds to or multiplies each parameter, by the motion's weight.
+	/// Played as a motion, it moves each parameter by the motion's weight toward its target: the value
+	/// (set), the parameter's default plus the value (add) or the default times the value (mult).
 	/// </summary>
 	public class L2DExpressionMotion : AMotion
 	{
@@ -44,20 +45,20 @@ namespace live2d
 			for (int i = 0; i < paramIds.Count; i++)
 			{
 				float current = model.getParamFloat(paramIds[i]);
-				float value;
+				float target;
 				if (calcs[i] == CalcAdd)
 				{
-					value = current + values[i] * weight;
+					target = model.getParamDefault(paramIds[i]) + values[i];
 				}
 				else if (calcs[i] == CalcMultiply)
 				{
-					value = current * (1f + (values[i] - 1f) * weight);
+					target = model.getParamDefault(paramIds[i]) * values[i];
 				}
 				else
 				{
-					value = current + (values[i] - current) * weight;
+					target = values[i];
 				}
-				model.setParamFloat(paramIds[i], value);
+				model.setParamFloat(paramIds[i], current + (target - current) * weight);
 			}
 		}
 	}

@@ -7,13 +7,11 @@ namespace live2d
 	/// </summary>
 	public class L2DMotion
 	{
-		public string Name { get; private set; }
 		public Live2DMotion Motion { get; private set; }
 		public AudioClip Voice { get; private set; }
 
 		public L2DMotion(string name, Live2DMotion motion, int fadeIn, int fadeOut, AudioClip voice)
 		{
-			Name = name;
 			Motion = motion;
 			Voice = voice;
 			motion.setFadeIn(fadeIn);
