@@ -21,9 +21,11 @@ namespace Tests
 			Engine.Run(0.3f);
 		}
 
-		public static void Start(int stage = 1)
+		/// <summary>Switches to the stage; covered, the screen is wiped when the switch begins.</summary>
+		public static void Start(int stage = 1, bool covered = false)
 		{
 			MainScene();
+			if (covered) Wipe.WipeIn(() => { });
 			ServiceUtil.Service<LocateService>().SwitchController("BattleController", new Parameter(stage), r => { });
 			Engine.Run(0.2f);
 			// The stage's pieces start on the frame after the stage is shown.

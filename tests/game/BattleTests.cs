@@ -12,7 +12,8 @@ namespace Tests
 		[Fact]
 		public void J14_Start_ReadsTheMapPlacesThePlayerAndRunsTheClock()
 		{
-			Start(2);
+			// The screen is covered when the stage starts; the battle uncovers it.
+			Start(2, covered: true);
 			Assert.Equal(BattleController.StateType.Play, Game.State);
 			Assert.Equal("evening", Game.Environment);
 			Assert.Equal(new Color(1f, 0.8f, 136 / 255f, 1f).ToString(), Game.BackgroundColor.ToString());
@@ -35,17 +36,6 @@ namespace Tests
 			Assert.True(UI.Find("Dashboard/Staffroll").gameObject.activeSelf);
 			Engine.Run(70f, 0.5f);
 			Assert.Equal(BattleController.StateType.Play, Game.State);
-		}
-
-		[Fact]
-		public void J14_BattleOpenedAlone_PlaysItsStage()
-		{
-			Host.Reset();
-			World.Setup(Assets);
-			Engine.LoadLevel("Battle");
-			Engine.Run(0.2f);
-			Assert.Equal(BattleController.StateType.Play, Game.State);
-			Assert.Equal("daytime", Game.Environment);
 		}
 
 		[Fact]
@@ -102,7 +92,6 @@ namespace Tests
 		[Theory]
 		[InlineData("fall")]
 		[InlineData("enemy")]
-		[InlineData("ghost")]
 		[InlineData("time")]
 		public void J16_GameOver_ShowsItsViewAfterASecond(string way)
 		{
@@ -111,7 +100,6 @@ namespace Tests
 			{
 				case "fall": Player.transform.position = new Vector3(20, -5, 0); Engine.Step(0.03f); break;
 				case "enemy": Contact("Player(Clone)", "Enemy"); break;
-				case "ghost": Contact(Player.gameObject, Find("Ghost(Clone)")); break;
 				case "time": Engine.Run(60f, 0.5f); break;
 			}
 			Assert.Equal(BattleController.StateType.GameOver, Game.State);

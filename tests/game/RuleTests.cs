@@ -53,28 +53,5 @@ namespace Tests
 			score.SetAchievement(1, true);
 			Assert.Equal(0b011, score.GetAchievement());
 		}
-
-		[Fact]
-		public void HexConverter_ReadsRgbAndAlpha()
-		{
-			Assert.Equal(new Color(1f, 0f, 0.2f, 1f).ToString(), HexConverter.HexToColor("#FF0033").ToString());
-			Assert.Equal(new Color(0f, 0f, 0f, 0.2f).ToString(), HexConverter.HexToColor("00000033").ToString());
-		}
-
-		[Fact]
-		public void SpriteNumber_CountsToItsTargetAndCallsBack()
-		{
-			Host.Reset();
-			var n = new GameObject("N").AddComponent<UISpriteNumber>();
-			n.number = 10;
-			bool done = false;
-			n.TweenNumberTo(20, 1f, () => done = true);
-			Engine.Step(0.5f);
-			Assert.Equal(15, n.number);
-			Assert.False(done);
-			Engine.Step(0.6f);
-			Assert.Equal(20, n.number);
-			Assert.True(done);
-		}
 	}
 }

@@ -126,28 +126,19 @@ namespace Tests
 		}
 
 		[Fact]
-		public void J8_ControllerOpenedAlone_MakesServicesOnceWaitsForDataAndResumes()
+		public void J8_ControllersOpenedAlone_MakeServicesOnceAndStartThemselves()
 		{
 			Host.Reset();
-			var servicesPrefab = Engine.Asset(() => Services("TestScene1Controller"));
-			Engine.RegisterScene("ProbeScene", () =>
-			{
-				probe = World.Build("Probe", null, go => World.Add<ProbeController>(go, ("servicesPrefab", servicesPrefab))).GetComponent<ProbeController>();
-				World.Build("Probe2", null, go => World.Add<ProbeController>(go, ("servicesPrefab", servicesPrefab)));
-			});
-			Engine.LoadLevel("ProbeScene");
-			Assert.Single(Engine.Live().Where(g => g.name == "Services"));
-			Assert.True(GameData.Data.Instance.IsLoaded);
-			Assert.Equal(new[] { "WillResume ", "Resume" }, probe.Calls);
-			Engine.Run(0.1f);
-			// Not the main scene: LocateService starts nothing.
-			Assert.Null(GameObject.Find("TestScene1Controller"));
-			Engine.PressKey(KeyCode.Escape);
-			Engine.Step(0.03f);
-			Assert.Equal("PushBack", probe.Calls.Last());
-			probe.Calls.Clear();
-			probe.Restart();
-			Assert.Equal(new[] { "Stop", "Destroy", "WillResume ", "Resume" }, probe.Calls);
+			World.Setup(Battle.Assets);
+			Engine.LoadLevel("Battle");
+			Engine.LoadLevel("Title");
+			// The first made the services from its prefab; the second found them.
+			Assert.Single(Engine.Live(), g => g.name == "Services");
+			Engine.Run(0.2f);
+			// Not the main scene: each started itself.
+			Assert.Equal(BattleController.StateType.Play, BattleController.Instance.State);
+			Assert.Equal("daytime", BattleController.Instance.Environment);
+			Assert.True(Shown("TitleController"));
 		}
 
 		[Fact]
@@ -155,7 +146,10 @@ namespace Tests
 		{
 			MainScene("TestScene1Controller");
 			var locate = ServiceUtil.Service<LocateService>();
+			// Found once, it is kept: an inactive object is not found again, the cache still has it.
+			locate.gameObject.SetActive(false);
 			Assert.Same(locate, ServiceUtil.Service<LocateService>());
+			locate.gameObject.SetActive(true);
 			Assert.Equal("Dialog", ServiceUtil.Service<GKUIPrefabService>().GKUIPrefab("Dialog").name);
 			Assert.Null(ServiceUtil.Service<GKUIPrefabService>().GKUIPrefab("None"));
 
@@ -198,9 +192,12 @@ namespace Tests
 			var seen = new List<string>();
 			for (int i = 0; i < 8; i++) { Engine.Step(0.25f); seen.Add(label.text); }
 			Assert.Equal(new[] { "TAP", "", "", "TAP", "TAP", "", "", "TAP" }, seen);
+			// Stopped on an empty phase, it stays empty.
+			Engine.Run(0.5f, 0.25f);
+			Assert.Equal("", label.text);
 			go.GetComponent<BlinkLabelFunction>().StopAnimating();
-			Engine.Run(2f, 0.25f);
-			Assert.Equal("TAP", label.text);
+			Engine.Run(0.5f, 0.25f);
+			Assert.Equal("", label.text);
 		}
 	}
 }

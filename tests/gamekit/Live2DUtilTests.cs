@@ -17,7 +17,7 @@ namespace Tests
 			""init_params"": [{ ""id"": ""PARAM_ANGLE"", ""value"": -30 }], ""init_parts_visibles"": [{ ""id"": ""PARTS_01"", ""value"": 0.5 }],
 			""sounds"": [{ ""name"": ""hello"", ""file"": ""m/hello"" }],
 			""motion_files"": [{ ""name"": ""idle_0"", ""file"": ""m/idle.mtn"" }],
-			""motions"": { ""idle"": [{ ""name"": ""idle_0"", ""sound"": ""hello"", ""fade_in"": 100, ""fade_out"": 200 }] } }";
+			""motions"": { ""idle"": [{ ""name"": ""idle_0"", ""sound"": ""hello"", ""fade_in"": 100, ""fade_out"": 200 }] }, ""scale"": 1.5 }";
 
 		const string BundleSetting = @"{ ""s_a_url"": ""file://BUNDLE"", ""s_model"": ""model"", ""s_textures"": [""t0""],
 			""s_physics"": ""physics"", ""s_pose"": ""pose"", ""expressions"": [],
@@ -35,7 +35,8 @@ namespace Tests
 			return folder;
 		}
 		static byte[] Text(string s) => System.Text.Encoding.UTF8.GetBytes(s);
-		static readonly byte[] Physics = Text(@"{ ""physics_hair"": [] }"), Pose = Text(@"{ ""parts_visible"": [] }"),
+		static readonly byte[] Physics = Text(@"{ ""physics_hair"": [{ ""src"": [{ ""id"": ""PARAM_ANGLE_X"" }], ""targets"": [{ ""id"": ""PARAM_HAIR"" }, { ""id"": ""PARAM_HAIR_2"" }] }] }"),
+			Pose = Text(@"{ ""parts_visible"": [{ ""group"": [{ ""id"": ""ARM_A"" }, { ""id"": ""ARM_B"", ""link"": [] }] }] }"),
 			Motion = Text("$fps=10\r\nPARAM_ANGLE=0,30,30,30,30,30,30,30,30,30\r\n");
 
 		static LAppModelSetting FromFiles()
@@ -53,8 +54,6 @@ namespace Tests
 			var s = FromFiles();
 			Assert.Equal(400f, s.Model.getCanvasWidth());
 			Assert.Equal(new[] { "t0", "t1" }, s.Textures.Select(t => t.name));
-			Assert.NotNull(s.Physics);
-			Assert.NotNull(s.Pose);
 			Assert.IsType<L2DExpressionMotion>(s.Expressions["smile"]);
 			Assert.Equal(2f, s.Layout["width"]);
 			Assert.Equal("head", s.HitArea["D_HEAD"]);
@@ -64,6 +63,16 @@ namespace Tests
 			Assert.Equal(200, idle.Motion.getFadeOut());
 			Assert.Equal("hello", idle.Voice.name);
 			Assert.Contains("motionname : idle / soundpath : hello", Engine.Log);
+		}
+
+		[Fact]
+		public void J6_ModelSettingFile_ScalePhysicsAndPose()
+		{
+			var s = FromFiles();
+			Assert.Equal(1.5f, s.Scale);
+			Assert.Equal(new[] { "PARAM_ANGLE_X" }, s.Physics.Sources[0]);
+			Assert.Equal(new[] { "PARAM_HAIR", "PARAM_HAIR_2" }, s.Physics.Targets[0]);
+			Assert.Equal(new[] { "ARM_A", "ARM_B" }, s.Pose.Groups[0]);
 		}
 
 		[Fact]

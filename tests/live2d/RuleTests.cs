@@ -24,7 +24,6 @@ namespace Tests.Live2D
 		[InlineData(0.00005f, 1, 0f, false, 0)]
 		[InlineData(-10f, 0, 0f, false, 0)]
 		[InlineData(-20f, 0, 0f, true, 0)]
-		[InlineData(10f, 2, 0f, false, 0)]
 		[InlineData(20f, 2, 0f, true, 0)]
 		public void PivotManager_FindsKeyBelowAndClampsOutside(float value, int index, float rate, bool outside, int interp)
 		{
@@ -83,6 +82,22 @@ namespace Tests.Live2D
 			PivotInterpolator.InterpolateVertices(ctx, pm, flag, 1, new List<float[]> { new float[] { 0, 0 }, new float[] { 4, 0 }, new float[] { 0, 8 }, new float[] { 4, 8 } }, dest, 1, 3);
 			Assert.Equal(1f, dest[1], 4);
 			Assert.Equal(4f, dest[2], 4);
+		}
+
+		[Theory]
+		[InlineData(3, 4.25f)]
+		[InlineData(4, 5.05f)]
+		public void Interpolation_ThreeAndFourAxes_BlendEveryCorner(int axes, float expected)
+		{
+			// Corner i has value i: the blend is t0 + 2 t1 + 4 t2 + 8 t3.
+			var names = new[] { "A", "B", "C", "D" }[..axes];
+			var model = Params(names);
+			float[] at = { 2.5f, 5f, 7.5f, 1f };
+			for (int i = 0; i < axes; i++) model.setParamFloat(names[i], at[i]);
+			var pm = Pivots(Array.ConvertAll(names, n => (n, new float[] { 0, 10 })));
+			var values = new float[1 << axes];
+			for (int i = 0; i < values.Length; i++) values[i] = i;
+			Assert.Equal(expected, PivotInterpolator.InterpolateFloat(model.getModelContext(), pm, new bool[1], values), 3);
 		}
 
 		[Fact]

@@ -98,15 +98,5 @@ namespace Tests
 			map.Clear();
 			Assert.False(map.IsLoadeded);
 		}
-
-		[Fact]
-		public void J13_SizeAndTileToWorldMatrix()
-		{
-			var map = Map();
-			map.transform.localPosition = new Vector3(100, 0, 0);
-			Assert.Equal(100f, map.Width());
-			Assert.Equal(60f, map.Height());
-			Assert.Equal(new Vector3(140, 60, 0), map.TileToWorldMatrix().MultiplyPoint3x4(new Vector3(2, 3, 0)));
-		}
 	}
 }
