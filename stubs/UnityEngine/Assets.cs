@@ -30,7 +30,7 @@ namespace UnityEngine
 
 		/// <summary>What the host registered under the path, else a file of that name (with any
 		/// extension) in the resources folder: text, or a blank placeholder for art and sound.</summary>
-		public static Object Load(string path, Type type)
+		static Object Load(string path, Type type)
 		{
 			Object asset;
 			if (Engine.resources.TryGetValue(path, out asset)) return type.IsInstanceOfType(asset) ? asset : null;
