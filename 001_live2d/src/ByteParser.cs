@@ -7,11 +7,10 @@ namespace live2d
     {
         internal static bool MatchesAt(byte[] data, int start, string text)
         {
-            // Returns false when start + text.Length >= data.Length, so a match that would end on
-            // the final byte is rejected. Data of length 5, start 2 and "abc" give 5 >= 5, which
-            // is false.
+            // Returns false when the text would run past the end of the data. A match may end on
+            // the final byte: data of length 5, start 2 and "abc" compare bytes 2 to 4.
             int length = start + text.Length;
-            if (length >= data.Length)
+            if (length > data.Length)
             {
                 return false;
             }

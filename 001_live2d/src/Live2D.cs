@@ -805,7 +805,7 @@ namespace live2d
 
         public override int getType()
         {
-            return 1;
+            return 2;
         }
 
         internal class WarpDeformerContext : IBaseContext

@@ -246,6 +246,10 @@ namespace live2d
 			{
 				Motion motion = motions[i];
 				int valueCount = motion.Values.Length;
+				if (valueCount == 0)
+				{
+					continue;
+				}
 				string paramName = motion.ParamName;
 				if (motion.Kind == Motion.KindVisible)
 				{

@@ -38,8 +38,9 @@ namespace live2d
 			System.Threading.Monitor.Enter(idLock);
 			if (idTable.ContainsKey(tmp_idstr))
 			{
+				ParamID found = idTable[tmp_idstr];
 				System.Threading.Monitor.Exit(idLock);
-				return idTable[tmp_idstr];
+				return found;
 			}
 			ParamID paramID = new ParamID(tmp_idstr);
 			idTable.Add(tmp_idstr, paramID);

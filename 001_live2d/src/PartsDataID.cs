@@ -37,8 +37,9 @@ namespace live2d
 			System.Threading.Monitor.Enter(idLock);
 			if (idTable.ContainsKey(tmp_idstr))
 			{
+				PartsDataID found = idTable[tmp_idstr];
 				System.Threading.Monitor.Exit(idLock);
-				return idTable[tmp_idstr];
+				return found;
 			}
 			PartsDataID partsDataID = new PartsDataID(tmp_idstr);
 			idTable.Add(tmp_idstr, partsDataID);

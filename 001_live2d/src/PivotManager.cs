@@ -164,7 +164,7 @@ namespace live2d
             if ((tableSize + 1) > 0x41)
             {
                 System.Console.Write("=================================================\n");
-                System.Console.Write("想定サイズを超える補間回数です %d\n ", tableSize);
+                System.Console.Write("想定サイズを超える補間回数です {0}\n ", tableSize);
                 System.Console.Write("Live2D.h / PIVOT_TABLE_SIZE を大きくして下さい\n");
                 System.Console.Write("=================================================\n");
             }

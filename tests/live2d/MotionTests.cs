@@ -19,7 +19,7 @@ namespace Tests.Live2D
 		[Fact]
 		public void J4_LoadMotion_ReadsTracksCommentsFpsAndPrefixes()
 		{
-			var motion = Motion("# a comment = 1,2\r\n$fps=10\r\n$other=99\r\nPARAM_ANGLE=0,10,20,30\r\nVISIBLE:PARTS_01=1,0\r\nLAYOUT:X=5,5\r\nLAYOUT:FOO=7\r\n9bad=1\r\n");
+			var motion = Motion("# a comment = 1,2\r\n$fps=10\r\n$other=99\r\nPARAM_ANGLE=0,10,20,30\r\nVISIBLE:PARTS_01=1,0\r\nLAYOUT:X=5,5\r\nLAYOUT:FOO=7\r\n9bad=1\r\nEMPTY=\r\n");
 			// Four frames at 10 fps.
 			Assert.Equal(400, motion.getDurationMSec());
 			var model = Model();
@@ -30,7 +30,7 @@ namespace Tests.Live2D
 			Play(queue, model, 150);
 			Assert.Equal(15f, model.getParamFloat("PARAM_ANGLE"), 3);
 			// A VISIBLE: track steps with no blending; an unknown LAYOUT: suffix plays as a parameter
-			// named by it; LAYOUT:X is not a parameter.
+			// named by it; LAYOUT:X is not a parameter. A track without values plays nothing.
 			Assert.Equal(0f, model.getParamFloat("VISIBLE:PARTS_01"));
 			Assert.Equal(7f, model.getParamFloat("FOO"));
 			Assert.Equal(0f, model.getParamFloat("X"));

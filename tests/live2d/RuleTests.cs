@@ -157,6 +157,16 @@ namespace Tests.Live2D
 			var child = Map(model, "CHILD", 1, 0);
 			Assert.Equal(100f, child[0], 3);
 			Assert.Equal(62f, child[1], 3);
+
+			// On a warp, whose grid runs 0..1, the angle is taken over a short step: at (0.25, 0.9),
+			// in the upper triangle of a grid pulled out to (20, 20), local -y runs along (-1, -2).
+			var onWarp = Deformers(
+				ModelWriter.Rotation("R", "W", ModelWriter.Pivots(), ModelWriter.State(0.25f, 0.9f, 1, 1, 0)),
+				ModelWriter.Warp("W", null, 1, 1, ModelWriter.Pivots(), new float[] { 0, 0, 10, 0, 0, 10, 20, 20 }));
+			onWarp.update();
+			var down = Map(onWarp, "R", 0, -1);
+			Assert.Equal(4f - 1 / MathF.Sqrt(5), down[0], 3);
+			Assert.Equal(10.5f - 2 / MathF.Sqrt(5), down[1], 3);
 		}
 
 		[Fact]
