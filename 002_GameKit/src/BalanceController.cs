@@ -18,7 +18,7 @@ public class BalanceController : MonoBehaviour
             ObjectProperty property = GetComponent<ObjectProperty>();
             if (property != null && property.Dictionary.ContainsKey("height"))
             {
-                float height = float.Parse(property.Dictionary["height"]) * property.Parent.tileSize;
+                float height = float.Parse(property.Dictionary["height"], System.Globalization.CultureInfo.InvariantCulture) * property.Parent.tileSize;
                 minHeight = transform.position.y - height;
             }
         }

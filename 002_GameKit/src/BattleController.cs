@@ -123,7 +123,7 @@ public class BattleController : GameKit.Controller
 				_map.Load ();
 				
 				//ambientLight
-				var ambientLightNum = float.Parse (_map.Properties ["ambientLight"]);
+				var ambientLightNum = float.Parse (_map.Properties ["ambientLight"], System.Globalization.CultureInfo.InvariantCulture);
 				RenderSettings.ambientLight = new Color (ambientLightNum, ambientLightNum, ambientLightNum);
 				
 				if (_map.Properties.ContainsKey ("environment")) {
@@ -153,8 +153,8 @@ public class BattleController : GameKit.Controller
 	public override void OnLSResume ()
 	{
 		    Map2D.TileMap _map = mStageObject.GetComponent<Map2D.TileMap> ();
-				var playerX = float.Parse (_map.Properties ["playerX"]);
-				var playerY = float.Parse (_map.Properties ["playerY"]);
+				var playerX = float.Parse (_map.Properties ["playerX"], System.Globalization.CultureInfo.InvariantCulture);
+				var playerY = float.Parse (_map.Properties ["playerY"], System.Globalization.CultureInfo.InvariantCulture);
 				
 				Vector3 pos = mStageObject.GetComponent<Map2D.TileMap> ().TileToWorldMatrix ().MultiplyPoint3x4 (new Vector3 (playerX, playerY));
 				

@@ -8,10 +8,10 @@ public class FellableEnemyController : MonoBehaviour {
             GameObject headObj = col.gameObject;
             while (true)
             {
-                GameObject parentObj = headObj.transform.parent.gameObject;
-                if (parentObj.layer == LayerMask.NameToLayer("Enemy"))
+                Transform parent = headObj.transform.parent;
+                if (parent != null && parent.gameObject.layer == LayerMask.NameToLayer("Enemy"))
                 {
-                    headObj = parentObj;
+                    headObj = parent.gameObject;
                 }
                 else
                 {

@@ -16,7 +16,7 @@ public class GravityScaleController : MonoBehaviour
             ObjectProperty properties = GetComponent<ObjectProperty>();
             if (properties != null && properties.Dictionary.ContainsKey("gravityScale"))
             {
-                float gravityScale = float.Parse(properties.Dictionary["gravityScale"]);
+                float gravityScale = float.Parse(properties.Dictionary["gravityScale"], System.Globalization.CultureInfo.InvariantCulture);
                 if (gravityScale != 0)
                 {
                     rigidbody2D.gravityScale = gravityScale;

@@ -28,15 +28,15 @@ public class MovableBlockController : MonoBehaviour {
                 }
                 if (properties.Dictionary.ContainsKey("width"))
                 {
-                    mWidth = float.Parse(properties.Dictionary["width"]) * 2;
+                    mWidth = float.Parse(properties.Dictionary["width"], System.Globalization.CultureInfo.InvariantCulture) * 2;
                 }
                 if (properties.Dictionary.ContainsKey("height"))
                 {
-                    mHeight = float.Parse(properties.Dictionary["height"]) * 2;
+                    mHeight = float.Parse(properties.Dictionary["height"], System.Globalization.CultureInfo.InvariantCulture) * 2;
                 }
                 if (properties.Dictionary.ContainsKey("time"))
                 {
-                    mTime = float.Parse(properties.Dictionary["time"]);
+                    mTime = float.Parse(properties.Dictionary["time"], System.Globalization.CultureInfo.InvariantCulture);
                 }
             }
         }

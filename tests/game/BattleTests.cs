@@ -13,6 +13,7 @@ namespace Tests
 		public void J14_Start_ReadsTheMapPlacesThePlayerAndRunsTheClock()
 		{
 			// The screen is covered when the stage starts; the battle uncovers it.
+			using var locale = new CommaLocale();
 			Start(2, covered: true);
 			Assert.Equal(BattleController.StateType.Play, Game.State);
 			Assert.Equal("evening", Game.Environment);

@@ -30,6 +30,7 @@ namespace Tests
 		[Fact]
 		public void J20_Balance_SinksUnderThePlayerAndLiftsItsPartner()
 		{
+			using var locale = new CommaLocale();
 			Start(2);
 			GameObject a = Find("BalanceA"), b = Find("BalanceB");
 			float ya = a.transform.position.y, yb = b.transform.position.y;
@@ -85,11 +86,18 @@ namespace Tests
 			Contact(Find("Box"), part);
 			Engine.Run(0.6f);
 			Assert.False(enemy);
+			// An enemy at the scene root is its own whole.
+			var alone = World.Obj("Alone", null, "Enemy");
+			alone.AddComponent<BoxCollider2D>();
+			Contact(Find("Box"), alone);
+			Engine.Run(0.6f);
+			Assert.False(alone);
 		}
 
 		[Fact]
 		public void J20_Weight_TakesItsGravityAndDrags()
 		{
+			using var locale = new CommaLocale();
 			Start(2);
 			var weight = Find("Weight");
 			var body = weight.rigidbody2D;
@@ -129,6 +137,7 @@ namespace Tests
 		[Fact]
 		public void J20_Switch_MovesAndRemovesItsBlocks()
 		{
+			using var locale = new CommaLocale();
 			Start(2);
 			var removable = Find("RemovableBlock");
 			var sprite = Find("MovableBlock").transform.Find("Sprite");

@@ -98,6 +98,12 @@ namespace Tests
 			Engine.Run(0.2f);
 			Assert.True(Shown("TestScene2Controller"));
 			Assert.False(loads.ContainsKey("TestScene3"));
+			// Once a switch has ended, its completion may start the next one.
+			var service = ServiceUtil.Service<LocateService>();
+			service.SwitchController("TestScene3Controller", null, r => service.SwitchController("TestScene1Controller", null, r2 => { }));
+			Engine.Run(0.3f);
+			Assert.True(Shown("TestScene1Controller"));
+			Assert.Equal(1, loads["TestScene3"]);
 		}
 
 		[Fact]
@@ -167,6 +173,10 @@ namespace Tests
 			Assert.Null(scenario.NextParagraph());
 			Assert.Same(paragraphs[1], scenario.PreviousParagraph());
 			Assert.True(scenario.HasPrevious());
+			// A destroyed one is not: the next call finds the live one.
+			UnityEngine.Object.DestroyImmediate(scenario.gameObject);
+			var other = World.Build("Other", null, go => go.AddComponent<ScenarioService>());
+			Assert.Same(other.GetComponent<ScenarioService>(), ServiceUtil.Service<ScenarioService>());
 		}
 
 		class Line : Paragraph { }

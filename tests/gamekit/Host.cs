@@ -20,4 +20,12 @@ namespace Tests
 			Engine.SetPersistentDataPath(folder);
 		}
 	}
+
+	/// <summary>For the length of a test, a device whose locale writes decimals with a comma.</summary>
+	public sealed class CommaLocale : IDisposable
+	{
+		readonly System.Globalization.CultureInfo old = System.Globalization.CultureInfo.CurrentCulture;
+		public CommaLocale() { System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE"); }
+		public void Dispose() { System.Globalization.CultureInfo.CurrentCulture = old; }
+	}
 }

@@ -10,7 +10,7 @@ namespace Tests
 		public const string Tmx = @"<?xml version=""1.0""?>
 <map width=""5"" height=""3"" tilewidth=""32"" tileheight=""32"">
  <properties><property name=""ambientLight"" value=""0.5""/><property name=""playerX"" value=""1""/></properties>
- <tileset firstgid=""1"" tilecount=""6"">
+ <tileset firstgid=""1"" tilecount=""7"">
   <tile id=""0""><properties><property name=""prefab"" value=""Block""/><property name=""colliderLayerName"" value=""Ground""/></properties></tile>
   <tile id=""1""><properties><property name=""prefab"" value=""Block""/><property name=""colliderLayerName"" value=""Ground""/><property name=""colliderScaleY"" value=""0.5""/></properties></tile>
   <tile id=""2""><properties><property name=""prefab"" value=""Coin""/><property name=""pool"" value=""true""/></properties></tile>
@@ -22,6 +22,7 @@ namespace Tests
 1,0,1,5,0,
 1,1,2,1,4</data><object gid=""1"" name=""Ignored"" x=""0"" y=""32""/></layer>
  <objectgroup name=""objects"">
+  <object gid=""7"" name=""Nothing"" x=""0"" y=""64""/>
   <object gid=""1"" name=""Switch"" type=""door"" x=""64"" y=""64""><properties><property name=""height"" value=""2""/></properties></object>
   <object gid=""1"" name=""Door"" type=""door"" x=""96"" y=""64""/>
  </objectgroup>
@@ -45,6 +46,7 @@ namespace Tests
 		[Fact]
 		public void J13_Deploy_PlacesTilesCollidersAndObjects()
 		{
+			using var locale = new CommaLocale();
 			var map = Map();
 			Assert.True(map.IsDeployed);
 			Assert.Equal("0.5", map.Properties["ambientLight"]);
@@ -71,7 +73,8 @@ namespace Tests
 			Assert.Equal(3, colliders.Count(c => c.y == 30));
 			Assert.Equal(new[] { false, true }, colliders.Where(c => c.y == 50).OrderBy(c => c.x).Select(c => c.Item3.isTrigger));
 
-			// Objects: named, grouped by type, with their properties; none from the tile layer.
+			// Objects: named, grouped by type, with their properties; none from the tile layer. A tile
+			// without a prefab places nothing, and the objects after it still come.
 			Assert.Null(ground.Find("Ignored"));
 			var door = map.GroupObjects["door"];
 			Assert.Equal(new[] { "Switch", "Door" }, door.Select(d => d.name));

@@ -127,11 +127,10 @@ public class LocateService : Service {
 	/// </summary>
 	void endSwitching(bool isSwitchingComplete, string controllerName)
 	{
-		// The completion runs while isSwitching is still true, so a SwitchController call made
-		// inside it is ignored.
-		switchingCompletion(isSwitchingComplete);
+		// The switch has ended when the completion runs, so it may start another one.
 		isSwitching = false;
 		initSwitchState();
+		switchingCompletion(isSwitchingComplete);
 		
 		if(!isSwitchingComplete){
 			rollBackSwitch(controllerName);	

@@ -6,8 +6,8 @@ namespace GameKit
 	public static class ServiceUtil
 	{
 		/// <summary>
-		/// Holds the first instance found for each type. A failed lookup is not stored, so the next
-		/// call searches again.
+		/// Holds the first instance found for each type. A failed lookup is not stored, and a
+		/// destroyed instance is replaced, so the next call searches again.
 		/// </summary>
 		private static Dictionary<System.Type, Service> cache = new Dictionary<System.Type, Service>();
 		
@@ -15,12 +15,12 @@ namespace GameKit
 			var type = typeof(T);
 			
 			Service service = null;
-			if (cache.TryGetValue(type, out service)) {
+			if (cache.TryGetValue(type, out service) && service != null) {
 				return (T)service;
 			}
 			var scriptableService = GameObject.FindObjectOfType<T>();
 			if (scriptableService != null) {
-				cache.Add(type, scriptableService);
+				cache[type] = scriptableService;
 			}
 			
 			return scriptableService;

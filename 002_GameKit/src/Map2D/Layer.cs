@@ -297,6 +297,9 @@ namespace Map2D {
 
 							// x is converted the same way: x 64 with tileWidth 32 gives 2.5.
 							GameObject spawnedObject = _CreateTileObject (parent, tileSet, tileId, x / _tileWidth + 0.5f, y / _tileHeight - 0.5f, units);
+							if (spawnedObject == null) {
+								break;
+							}
 
 							if (objectNode.Attributes ["name"] != null) {
 								spawnedObject.name = objectNode.Attributes ["name"].InnerText;

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Xml;
 using UnityEngine;
 
@@ -38,19 +39,19 @@ namespace Map2D
 						case "x":		//タイル内での横位置
 							// float.Parse and Boolean.Parse throw on malformed values, which stops
 							// construction of the tile.
-							Position = new Vector2(float.Parse(node.Attributes["value"].InnerText), Position.y);
+							Position = new Vector2(float.Parse(node.Attributes["value"].InnerText, CultureInfo.InvariantCulture), Position.y);
 							break;
 						case "y":		//タイル内での縦位置
-							Position = new Vector2(Position.x, float.Parse(node.Attributes["value"].InnerText));
+							Position = new Vector2(Position.x, float.Parse(node.Attributes["value"].InnerText, CultureInfo.InvariantCulture));
 							break;
 						case "colliderLayerName":	//レイヤー名
 							ColliderLayerName = node.Attributes["value"].InnerText;
 							break;
 						case "colliderScaleX":	//横幅
-							ColliderScale = new Vector2(float.Parse(node.Attributes["value"].InnerText), ColliderScale.y);
+							ColliderScale = new Vector2(float.Parse(node.Attributes["value"].InnerText, CultureInfo.InvariantCulture), ColliderScale.y);
 							break;
 						case "colliderScaleY":	//縦幅
-							ColliderScale = new Vector2(ColliderScale.x, float.Parse(node.Attributes["value"].InnerText));
+							ColliderScale = new Vector2(ColliderScale.x, float.Parse(node.Attributes["value"].InnerText, CultureInfo.InvariantCulture));
 							break;
 						case "colliderMaterial":
 							ColliderMaterialName = node.Attributes["value"].InnerText;

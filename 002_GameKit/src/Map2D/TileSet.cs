@@ -23,8 +23,8 @@ namespace Map2D {
 			firstId = int.Parse (node.Attributes ["firstgid"].InnerText);
 			XmlNode offset = node.SelectSingleNode ("tileoffset");
 			if (offset != null) {
-				tileOffsetX = float.Parse (offset.Attributes ["x"].InnerText);
-				tileOffsetY = float.Parse (offset.Attributes ["y"].InnerText);
+				tileOffsetX = float.Parse (offset.Attributes ["x"].InnerText, System.Globalization.CultureInfo.InvariantCulture);
+				tileOffsetY = float.Parse (offset.Attributes ["y"].InnerText, System.Globalization.CultureInfo.InvariantCulture);
 			}
 			if (node.Attributes ["tilecount"] != null) {
 				int count = int.Parse (node.Attributes ["tilecount"].InnerText);
