@@ -80,11 +80,11 @@ namespace live2d
             // layout.
             pivotManager = (PivotManager)br.readObject();
 
-            var tmpob = br.readObject() as List<object>;
-            states = new List<TransformState>(tmpob.Count);
-            for (int j = 0; j < tmpob.Count; j++)
+            var list = br.readObject() as List<object>;
+            states = new List<TransformState>(list.Count);
+            for (int j = 0; j < list.Count; j++)
             {
-                states.Add((TransformState)tmpob[j]);
+                states.Add((TransformState)list[j]);
             }
         }
 
@@ -121,29 +121,29 @@ namespace live2d
             bool[] outside_param = outsideParamBuffer;
 
             outside_param[0] = false;
-            int row = pivotManager.CalcPivotValues(mdc, outside_param);
+            int interpCount = pivotManager.CalcPivotValues(mdc, outside_param);
             _data.setOutsideParam(outside_param[0]);
 
 
 
             // overwrite preprocessing
-            short[] t1 = mdc.kn();
-            float[] t2 = mdc.ko();
-            pivotManager.BuildPivotTable(t1, t2, row);
+            short[] index1D = mdc.getPivotTable();
+            float[] weights = mdc.getPivotWeights();
+            pivotManager.BuildPivotTable(index1D, weights, interpCount);
 
-            // row is the number of parameters taking part. t1 holds 2^row state indices and t2 one
-            // weight per parameter, both filled by BuildPivotTable just above. With row zero or
-            // below, the single keyed state is copied unchanged.
-            if (row <= 0)
+            // interpCount is the number of parameters taking part. index1D holds 2^interpCount state
+            // indices and weights one weight per parameter, both filled by BuildPivotTable just
+            // above. With interpCount zero or below, the single keyed state is copied unchanged.
+            if (interpCount <= 0)
             {
-                TransformState col = states[t1[0]];
-                pdata.resultState.an(col);
+                TransformState col = states[index1D[0]];
+                pdata.resultState.copyFrom(col);
             }
-            else if (row == 1)
+            else if (interpCount == 1)
             {
-                TransformState col1 = states[t1[0]];
-                TransformState col2 = states[t1[1]];
-                float t = t2[0];
+                TransformState col1 = states[index1D[0]];
+                TransformState col2 = states[index1D[1]];
+                float t = weights[0];
 
                 // Linear blend, e.g. t = 0.25 between rotations 0 and 40 gives 10.
                 pdata.resultState.OffsetX = col1.OffsetX + (col2.OffsetX - col1.OffsetX) * t;
@@ -152,14 +152,14 @@ namespace live2d
                 pdata.resultState.ScaleY = col1.ScaleY + (col2.ScaleY - col1.ScaleY) * t;
                 pdata.resultState.Rotation = col1.Rotation + (col2.Rotation - col1.Rotation) * t;
             }
-            else if (row == 2)
+            else if (interpCount == 2)
             {
-                TransformState col1 = states[t1[0]];
-                TransformState col2 = states[t1[1]];
-                TransformState col3 = states[t1[2]];
-                TransformState col4 = states[t1[3]];
-                float t = t2[0];
-                float u = t2[1];
+                TransformState col1 = states[index1D[0]];
+                TransformState col2 = states[index1D[1]];
+                TransformState col3 = states[index1D[2]];
+                TransformState col4 = states[index1D[3]];
+                float t = weights[0];
+                float u = weights[1];
 
                 // Corners 1-2 and 3-4 differ in the first parameter and are blended by t. The two
                 // results are then blended by the second weight u.
@@ -183,20 +183,20 @@ namespace live2d
                 b = col3.Rotation + (col4.Rotation - col3.Rotation) * t;
                 pdata.resultState.Rotation = a + (b - a) * u;
             }
-            else if (row == 3)
+            else if (interpCount == 3)
             {
-                TransformState col1 = states[t1[0]];
-                TransformState col2 = states[t1[1]];
-                TransformState col3 = states[t1[2]];
-                TransformState col4 = states[t1[3]];
-                TransformState col5 = states[t1[4]];
-                TransformState col6 = states[t1[5]];
-                TransformState col7 = states[t1[6]];
-                TransformState col8 = states[t1[7]];
-                float t = t2[0];
-                float u = t2[1];
+                TransformState col1 = states[index1D[0]];
+                TransformState col2 = states[index1D[1]];
+                TransformState col3 = states[index1D[2]];
+                TransformState col4 = states[index1D[3]];
+                TransformState col5 = states[index1D[4]];
+                TransformState col6 = states[index1D[5]];
+                TransformState col7 = states[index1D[6]];
+                TransformState col8 = states[index1D[7]];
+                float t = weights[0];
+                float u = weights[1];
 
-                float j = t2[2];
+                float j = weights[2];
                 float a = col1.OffsetX + (col2.OffsetX - col1.OffsetX) * t;
                 float b = col3.OffsetX + (col4.OffsetX - col3.OffsetX) * t;
                 float c = col5.OffsetX + (col6.OffsetX - col5.OffsetX) * t;
@@ -226,29 +226,29 @@ namespace live2d
                 pdata.resultState.Rotation = (1.0f - j) * (a + (b - a) * u) + j * (c + (d - c) * u);
 
             }
-            else if (row == 4)
+            else if (interpCount == 4)
             {
-                TransformState col1 = states[t1[0]];
-                TransformState col2 = states[t1[1]];
-                TransformState col3 = states[t1[2]];
-                TransformState col4 = states[t1[3]];
-                TransformState col5 = states[t1[4]];
-                TransformState col6 = states[t1[5]];
-                TransformState col7 = states[t1[6]];
-                TransformState col8 = states[t1[7]];
-                TransformState col9 = states[t1[8]];
-                TransformState cola = states[t1[9]];
-                TransformState colb = states[t1[10]];
-                TransformState colc = states[t1[11]];
-                TransformState cold = states[t1[12]];
-                TransformState cole = states[t1[13]];
-                TransformState colf = states[t1[14]];
-                TransformState colg = states[t1[15]];
-                float t = t2[0];
-                float u = t2[1];
+                TransformState col1 = states[index1D[0]];
+                TransformState col2 = states[index1D[1]];
+                TransformState col3 = states[index1D[2]];
+                TransformState col4 = states[index1D[3]];
+                TransformState col5 = states[index1D[4]];
+                TransformState col6 = states[index1D[5]];
+                TransformState col7 = states[index1D[6]];
+                TransformState col8 = states[index1D[7]];
+                TransformState col9 = states[index1D[8]];
+                TransformState cola = states[index1D[9]];
+                TransformState colb = states[index1D[10]];
+                TransformState colc = states[index1D[11]];
+                TransformState cold = states[index1D[12]];
+                TransformState cole = states[index1D[13]];
+                TransformState colf = states[index1D[14]];
+                TransformState colg = states[index1D[15]];
+                float t = weights[0];
+                float u = weights[1];
 
-                float j = t2[2];
-                float k = t2[3];
+                float j = weights[2];
+                float k = weights[3];
                 float a = col1.OffsetX + (col2.OffsetX - col1.OffsetX) * t;
                 float b = col3.OffsetX + (col4.OffsetX - col3.OffsetX) * t;
                 float c = col5.OffsetX + (col6.OffsetX - col5.OffsetX) * t;
@@ -307,7 +307,7 @@ namespace live2d
                 // General multilinear blend for more than four parameters. The unrolled branches
                 // above use the same corner order, with bit 0 of the index matching the first
                 // weight.
-                int num = (int)Math.Pow(2.0, row);
+                int num = (int)Math.Pow(2.0, interpCount);
                 float[] t = new float[num];
 
                 int j1;
@@ -316,13 +316,14 @@ namespace live2d
                     int k = j1;
                     float r = 1.000000f;
 
-                    // Bit l of the corner index takes t2[l] when set and 1 - t2[l] when clear, so
-                    // the weights of all 2^row corners sum to 1. With row 5, corner 5 (binary
-                    // 00101) gets t2[0] * (1 - t2[1]) * t2[2] * (1 - t2[3]) * (1 - t2[4]).
-                    for (int l = 0; l < row; l++)
+                    // Bit l of the corner index takes weights[l] when set and 1 - weights[l] when
+                    // clear, so the weights of all 2^interpCount corners sum to 1. With interpCount
+                    // 5, corner 5 (binary 00101) gets weights[0] * (1 - weights[1]) * weights[2] *
+                    // (1 - weights[3]) * (1 - weights[4]).
+                    for (int l = 0; l < interpCount; l++)
                     {
-                        r *= (k % 2 == 0) ? 1.0f - t2[l]
-                              : t2[l];
+                        r *= (k % 2 == 0) ? 1.0f - weights[l]
+                              : weights[l];
                         k /= 2;
                     }
                     t[j1] = r;
@@ -332,7 +333,7 @@ namespace live2d
                 int l1;
                 for (l1 = 0; l1 < num; l1++)
                 {
-                    col[l1] = states[t1[l1]];
+                    col[l1] = states[index1D[l1]];
                 }
 
 
@@ -453,20 +454,20 @@ namespace live2d
             RotationDeformerContext pdata = (RotationDeformerContext)_data;
             // transformedState exists only when init found a target. Otherwise the locally blended
             // state is used.
-            TransformState ptmp = (pdata.transformedState != null) ? pdata.transformedState : pdata.resultState;
+            TransformState state = (pdata.transformedState != null) ? pdata.transformedState : pdata.resultState;
 
             // Rotation is stored in degrees.
-            float sinValue = (float)Math.Sin((double)((UtMath.DEG_TO_RAD_F) * ptmp.Rotation));
-            float cosValue = (float)Math.Cos((double)((UtMath.DEG_TO_RAD_F) * ptmp.Rotation));
+            float sinValue = (float)Math.Sin((double)((UtMath.DEG_TO_RAD_F) * state.Rotation));
+            float cosValue = (float)Math.Cos((double)((UtMath.DEG_TO_RAD_F) * state.Rotation));
 
             // Scale is applied before rotation. With rotation 90 and ScaleX 2, point (1, 0) maps
             // to (0, 2) plus the offset.
-            float m00 = cosValue * ptmp.ScaleX;
-            float m01 = -sinValue * ptmp.ScaleY;
-            float m10 = sinValue * ptmp.ScaleX;
-            float m11 = cosValue * ptmp.ScaleY;
-            float tx = ptmp.OffsetX;
-            float ty = ptmp.OffsetY;
+            float m00 = cosValue * state.ScaleX;
+            float m01 = -sinValue * state.ScaleY;
+            float m10 = sinValue * state.ScaleX;
+            float m11 = cosValue * state.ScaleY;
+            float tx = state.OffsetX;
+            float ty = state.OffsetY;
 
             {// transform points
                 float xs, ys;
@@ -596,11 +597,11 @@ namespace live2d
             columnCount = br.readInt();
             pivotManager = (PivotManager)br.readObject();
 
-            var tmpob = br.readObject() as List<object>;
-            pointKeys = new List<float[]>(tmpob.Count);
-            for (int j = 0; j < tmpob.Count; j++)
+            var list = br.readObject() as List<object>;
+            pointKeys = new List<float[]>(list.Count);
+            for (int j = 0; j < list.Count; j++)
             {
-                pointKeys.Add((float[])tmpob[j]);
+                pointKeys.Add((float[])list[j]);
             }
         }
 
@@ -681,14 +682,14 @@ namespace live2d
                 }
 
                 IBaseData tbase = mdc.getBaseData(warp.targetIndex);
-                IBaseContext wparam = mdc.getBaseContext(warp.targetIndex);
+                IBaseContext tbdata = mdc.getBaseContext(warp.targetIndex);
 
                 // Unlike the rotation deformer, this one also requires the target to be available
                 // before the grid is mapped into the target's space.
-                if (tbase != null && wparam.isAvailable())
+                if (tbase != null && tbdata.isAvailable())
                 {
                     tbase.transformPoints(mdc,
-                                          wparam,
+                                          tbdata,
                                           warp.basePoints,
                                           warp.transformedPoints, GetPointCount(),
                                           0,
@@ -862,14 +863,14 @@ namespace live2d
         private int unitScaleState;
 
         //--------------------------------------------------------------------
-        internal TransformModeResolver(float rateX,
+        internal TransformModeResolver(float scaleX,
                    float skewX,
                    float skewY,
                    float scaleY,
                    float originX,
                    float originY)
         {
-            this.scaleX = rateX;
+            this.scaleX = scaleX;
             this.skewX = skewX;
 
             this.skewY = skewY;
@@ -1033,9 +1034,9 @@ namespace live2d
             _cdata.paramOutside[0] = false;
             _cdata.interpolatedDrawOrder = PivotInterpolator.InterpolateInt(mdc, paramBinding, _cdata.paramOutside, drawOrderKeys);
 
-            // When the parameters fall outside the keyed range and Live2D.hv is false, opacity
-            // keeps its previous value while the draw order is still updated.
-            if (!Live2D.hv && _cdata.paramOutside[0])
+            // When the parameters fall outside the keyed range and Live2D.updateOpacityOutsideKeys is
+            // false, opacity keeps its previous value while the draw order is still updated.
+            if (!Live2D.updateOpacityOutsideKeys && _cdata.paramOutside[0])
             {
                 return;
             }
@@ -1173,11 +1174,11 @@ namespace live2d
                 indices[j] = (ushort)tmpIndex[j];
             }
 
-            var tmpob = br.readObject() as List<object>;
-            pointKeys = new List<float[]>(tmpob.Count);
-            for (int j = 0; j < tmpob.Count; j++)
+            var list = br.readObject() as List<object>;
+            pointKeys = new List<float[]>(list.Count);
+            for (int j = 0; j < list.Count; j++)
             {
-                pointKeys.Add((float[])tmpob[j]);
+                pointKeys.Add((float[])list[j]);
             }
 
             uvs = (float[])br.readObject();
@@ -1362,11 +1363,11 @@ namespace live2d
             // For example, keyed opacity 0.5 with parts opacity 0.8 draws at 0.4.
             float opacity = getOpacity(mdc, mcdata) *
                               _cdata.partsOpacity;
-            float[] tmppts = (mcdata.transformedPositions != null) ? mcdata.transformedPositions : mcdata.positions;
+            float[] points = (mcdata.transformedPositions != null) ? mcdata.transformedPositions : mcdata.positions;
 
             dp.setCurrentDDID(drawDataId);
             // Three indices per polygon.
-            dp.drawTexture(type, 3 * polygonCount, indices, tmppts, this.uvs, opacity, blendMode);
+            dp.drawTexture(type, 3 * polygonCount, indices, points, this.uvs, opacity, blendMode);
         }
 
                 public class MeshDrawContext : IDrawContext
@@ -1394,10 +1395,10 @@ namespace live2d
         internal string drawDataName;
         internal string origin;
 
-        internal DrawWrapperException(Exception ex, string arg, string msg)
+        internal DrawWrapperException(Exception ex, string drawDataName, string origin)
         {
-            drawDataName = arg;
-            origin = msg;
+            this.drawDataName = drawDataName;
+            this.origin = origin;
         }
     }
 }

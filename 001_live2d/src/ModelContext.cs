@@ -220,7 +220,7 @@ namespace live2d
 		/// <summary>
 		/// Whether the parameter changed since the last update.
 		/// </summary>
-		internal bool km(int index)
+		internal bool isParamChanged(int index)
 		{
 			return paramChanged[index];
 		}
@@ -228,7 +228,7 @@ namespace live2d
 		/// <summary>
 		/// The corner table that PivotManager fills.
 		/// </summary>
-		internal short[] kn()
+		internal short[] getPivotTable()
 		{
 			return pivotTable;
 		}
@@ -236,7 +236,7 @@ namespace live2d
 		/// <summary>
 		/// The interpolation weights that PivotManager fills.
 		/// </summary>
-		internal float[] ko()
+		internal float[] getPivotWeights()
 		{
 			return pivotWeights;
 		}

@@ -18,9 +18,9 @@ namespace live2d
 
 		public static ParamID getID(string tmp_idstr)
 		{
-			// When Live2D.hu is set, lookups take the lock. Otherwise the table is accessed
-			// unsynchronized and must stay on one thread.
-			if (Live2D.hu)
+			// When Live2D.lockIdTables is set, lookups take the lock. Otherwise the table is
+			// accessed unsynchronized and must stay on one thread.
+			if (Live2D.lockIdTables)
 			{
 				return getIDAsync(tmp_idstr);
 			}

@@ -17,9 +17,9 @@ namespace live2d
 
 		public static PartsDataID getID(string tmp_idstr)
 		{
-			// When Live2D.hu is set, lookups are serialized through idLock. Otherwise the shared
-			// table must only be used from a single thread.
-			if (Live2D.hu)
+			// When Live2D.lockIdTables is set, lookups are serialized through idLock. Otherwise the
+			// shared table must only be used from a single thread.
+			if (Live2D.lockIdTables)
 			{
 				return getIDAsync(tmp_idstr);
 			}

@@ -3,7 +3,7 @@ namespace live2d
 	internal partial class PivotEntry
 	{
 		// パラメタID
-		internal ParamID fg()
+		internal ParamID getParamID()
 		{
 			return paramId;
 		}

@@ -18,8 +18,8 @@ namespace live2d
             int interpCount = pivotManager.CalcPivotValues(context, outOfRange);
             // The context buffers are refilled by BuildPivotTable on every call before they are
             // read.
-            short[] index1D = context.kn();
-            float[] weights = context.ko();
+            short[] index1D = context.getPivotTable();
+            float[] weights = context.getPivotWeights();
             pivotManager.BuildPivotTable(index1D, weights, interpCount);
             if (interpCount <= 0)
             {
@@ -146,8 +146,8 @@ namespace live2d
         internal static float InterpolateFloat(ModelContext context, PivotManager pivotManager, bool[] outOfRange, float[] values)
         {
             int interpCount = pivotManager.CalcPivotValues(context, outOfRange);
-            short[] index1D = context.kn();
-            float[] weights = context.ko();
+            short[] index1D = context.getPivotTable();
+            float[] weights = context.getPivotWeights();
             pivotManager.BuildPivotTable(index1D, weights, interpCount);
             if (interpCount <= 0)
             {
@@ -249,8 +249,8 @@ namespace live2d
         internal static void InterpolateVertices(ModelContext context, PivotManager pivotManager, bool[] outOfRange, int pointCount, List<float[]> pivotPoints, float[] dest, int offset, int stride)
         {
             int interpCount = pivotManager.CalcPivotValues(context, outOfRange);
-            short[] index1D = context.kn();
-            float[] factors = context.ko();
+            short[] index1D = context.getPivotTable();
+            float[] factors = context.getPivotWeights();
             pivotManager.BuildPivotTable(index1D, factors, interpCount);
             int valueCount = pointCount * 2;
             int destIndex = offset;

@@ -16,14 +16,14 @@ namespace live2d
         public void readV2(BReader br) 
         {
             // Every item in the list read must be a PivotEntry, since each is cast directly.
-            List<System.Object> und = br.readObject() as List<System.Object>;
-            pivots = new List<PivotEntry>(und.Count);
-            for (int i = 0; i < und.Count; i++)
-                pivots.Add((PivotEntry)(und[i]));
+            List<System.Object> list = br.readObject() as List<System.Object>;
+            pivots = new List<PivotEntry>(list.Count);
+            for (int i = 0; i < list.Count; i++)
+                pivots.Add((PivotEntry)(list[i]));
         }
 
         /// <summary>
-        /// Returns true if setup is required or context.km is true for any pivot's parameter index.
+        /// Returns true if setup is required or context.isParamChanged is true for any pivot's parameter index.
         /// </summary>
         internal bool NeedsUpdate(ModelContext context)
         {
@@ -39,9 +39,9 @@ namespace live2d
                 // A lookup here is not stored in the cache. Only CalcPivotValues caches it.
                 if (value == -2)
                 {
-                    value = context.getParamIndex(pivots[i].fg());
+                    value = context.getParamIndex(pivots[i].getParamID());
                 }
-                if (context.km(value))
+                if (context.isParamChanged(value))
                 {
                     return true;
                 }
@@ -56,23 +56,23 @@ namespace live2d
         /// </summary>
         internal int CalcPivotValues(ModelContext context, bool[] outOfRange)
         {
-            int nothing = pivots.Count;
+            int pivotCount = pivots.Count;
             int initVersion = context.getInitVersion();
 
             int interpCount = 0;
-            for (int i = 0; i < nothing; i++)
+            for (int i = 0; i < pivotCount; i++)
             {
                 PivotEntry pivot = pivots[i];
                 int index = pivot.GetCachedParamIndex(initVersion);
                 if (index == -2)
                 {
-                    index = context.getParamIndex(pivot.fg());
+                    index = context.getParamIndex(pivot.getParamID());
                     pivot.SetCachedParamIndex(index, initVersion);
                 }
                 // A parameter that is not found throws here, so the index is non-negative below.
                 if (index < 0)
                 {
-                    throw new Exception("PivotManager#calcPivotValue() :tmpParamIndex < 0 " + pivot.fg());
+                    throw new Exception("PivotManager#calcPivotValue() :tmpParamIndex < 0 " + pivot.getParamID());
                 }
                 float value = (index < 0) ? 0 : context.getParamFloat(index);
                 int length = pivot.GetKeyCount();
@@ -169,7 +169,7 @@ namespace live2d
                 System.Console.Write("=================================================\n");
             }
 
-            int nothing = pivots.Count;
+            int pivotCount = pivots.Count;
             // keyStride is the product of the key counts of the earlier pivots, so the first pivot
             // varies fastest. For key counts 3 and 2 with indices 1 and 1, the flat index is 1*1 +
             // 1*3 = 4.
@@ -181,7 +181,7 @@ namespace live2d
                 table[i] = 0;
             }
 
-            for (int j = 0; j < nothing; j++)
+            for (int j = 0; j < pivotCount; j++)
             {
                 PivotEntry pivot = pivots[j];
                 // A pivot with zero weight adds the same offset to every corner.

@@ -5,7 +5,7 @@ namespace live2d
 		/// <summary>
 		/// Copies every field of another state.
 		/// </summary>
-		internal void an(TransformState src)
+		internal void copyFrom(TransformState src)
 		{
 			OffsetX = src.OffsetX;
 			OffsetY = src.OffsetY;

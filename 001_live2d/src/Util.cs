@@ -3,13 +3,13 @@ using System;
 namespace live2d
 {
 	/// <summary>
-	/// Switches of the runtime: hu makes the id tables lock; hv lets meshes take their opacity
-	/// even when their parameters lie outside their keys.
+	/// Switches of the runtime: lockIdTables makes the id tables lock; updateOpacityOutsideKeys lets
+	/// meshes take their opacity even when their parameters lie outside their keys.
 	/// </summary>
 	internal static class Live2D
 	{
-		internal static bool hu = false;
-		internal static bool hv = false;
+		internal static bool lockIdTables = false;
+		internal static bool updateOpacityOutsideKeys = false;
 	}
 
 	internal static class UtDebug

@@ -59,10 +59,10 @@ namespace Tests.Live2D
 			var pm = Pivots(("A", new float[] { -10, 0, 10 }), ("B", new float[] { 0, 10 }), ("C", new float[] { -10, 0 }));
 			var ctx = model.getModelContext();
 			int n = pm.CalcPivotValues(ctx, new bool[1]);
-			pm.BuildPivotTable(ctx.kn(), ctx.ko(), n);
+			pm.BuildPivotTable(ctx.getPivotTable(), ctx.getPivotWeights(), n);
 			Assert.Equal(2, n);
-			Assert.Equal(new short[] { 4, 5, 10, 11, 0x7fff }, ctx.kn()[..5]);
-			Assert.Equal(new[] { 0.5f, 0.5f, -1f }, ctx.ko()[..3]);
+			Assert.Equal(new short[] { 4, 5, 10, 11, 0x7fff }, ctx.getPivotTable()[..5]);
+			Assert.Equal(new[] { 0.5f, 0.5f, -1f }, ctx.getPivotWeights()[..3]);
 		}
 
 		[Fact]
