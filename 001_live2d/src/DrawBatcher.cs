@@ -180,7 +180,7 @@ namespace live2d{
 			Mesh mesh = entry.Instance.mesh;
 			mesh.MarkDynamic();
 			mesh.Optimize();
-			Vector3[] vtx = new Vector3[(int)(vertexArray.Length / 2)];
+			Vector3[] vtx = new Vector3[vertexArray.Length / 2];
 			if (depthMode == 1)
 			{
 				for (int i = 0; i < vtx.Length; i++)
@@ -200,7 +200,7 @@ namespace live2d{
 					vtx[i].z = 0;
 				}
 			}
-			Vector2[] uv = new Vector2[(int)(vertexArray.Length / 2)];
+			Vector2[] uv = new Vector2[vertexArray.Length / 2];
             for (int i = 0; i < uv.Length; i++)
             {
                 //UVはそのままだとテクスチャを逆転して表示してしまうのでYを反転して直す
@@ -210,10 +210,10 @@ namespace live2d{
             int[] tri = new int[indexArray.Length];
             for (int i = 0; i < indexArray.Length; i++)
             {
-                tri[i] = (int)indexArray[i];
+                tri[i] = indexArray[i];
             }
             Color color = new Color(baseRed, baseGreen, baseBlue, baseAlpha * opacity);
-			Color[] colors = new Color[(int)(vertexArray.Length / 2)];
+			Color[] colors = new Color[vertexArray.Length / 2];
 			for (int i = 0; i < colors.Length; i++)
 			{
 				colors[i] = color;

@@ -28,11 +28,11 @@ namespace live2d
         public void readV2(BReader br)
         {
             // Five floats are read in exactly this order.
-            OffsetX = (float)br.readFloat();
-            OffsetY = (float)br.readFloat();
-            ScaleX = (float)br.readFloat();
-            ScaleY = (float)br.readFloat();
-            Rotation = (float)br.readFloat();
+            OffsetX = br.readFloat();
+            OffsetY = br.readFloat();
+            ScaleX = br.readFloat();
+            ScaleY = br.readFloat();
+            Rotation = br.readFloat();
         }
     }
 }
@@ -457,8 +457,8 @@ namespace live2d
             TransformState state = (pdata.transformedState != null) ? pdata.transformedState : pdata.resultState;
 
             // Rotation is stored in degrees.
-            float sinValue = (float)Math.Sin((double)((UtMath.DEG_TO_RAD_F) * state.Rotation));
-            float cosValue = (float)Math.Cos((double)((UtMath.DEG_TO_RAD_F) * state.Rotation));
+            float sinValue = (float)Math.Sin(UtMath.DEG_TO_RAD_F * state.Rotation);
+            float cosValue = (float)Math.Cos(UtMath.DEG_TO_RAD_F * state.Rotation);
 
             // Scale is applied before rotation. With rotation 90 and ScaleX 2, point (1, 0) maps
             // to (0, 2) plus the offset.
@@ -493,9 +493,8 @@ namespace live2d
                         float[] result)
         {
             float[] lineOrg = lineOriginBuffer;
-            // lineOrg is the same array as lineOriginBuffer, so these writes set lineOrg.
-            lineOriginBuffer[0] = srcPoint[0];
-            lineOriginBuffer[1] = srcPoint[1];
+            lineOrg[0] = srcPoint[0];
+            lineOrg[1] = srcPoint[1];
 
             targetBase.transformPoints(mdc, targetContext, lineOrg, lineOrg, 1, 0, 2);//org is world-position of srcPoint[]
             float[] trans_r = transformedBuffer;
@@ -722,7 +721,7 @@ namespace live2d
 
             int max = numPoint * pt_step;
             int i_pt, u, v;
-            float r_sx, r_sy, rx, ry;
+            float r_sx, r_sy;
 
             float[] U = ((warp.transformedPoints != null) ? warp.transformedPoints : warp.basePoints);
 
@@ -937,7 +936,7 @@ namespace live2d
                     if (translateX == 0 && translateY == 0)
                     {
                         // no translate
-                        transformType = 4;
+                        transformType = TransformGeneral;
                         unitScaleState = -1;
                     }
                     else
@@ -1000,8 +999,8 @@ namespace live2d
         /// This key range is shared by every draw data. It starts at DefaultRange and only widens
         /// as arrays are read; it never shrinks.
         /// </summary>
-        private static int minKeyValue = 500;
-        private static int maxKeyValue = 500;
+        private static int minKeyValue = DefaultRange;
+        private static int maxKeyValue = DefaultRange;
 
         internal DrawDataBase()
         {
@@ -1287,22 +1286,17 @@ namespace live2d
         {
             try
             {
-                bool flag = false;
-                if (_cdata.paramOutside[0])
-                {
-                    flag = true;
-                }
                 MeshDrawContext mcdata = (MeshDrawContext)_cdata;
-                if (!flag)
+                if (!_cdata.paramOutside[0])
                 {
                     base.setupTransform(mdc);
                     if (needTransform())
                     {
                         BaseDataID target_baseDataID = getTargetBaseDataID();
 
-                        // -2 means not looked up yet. A negative result is kept, so the error
-                        // below is logged on every call instead of the lookup being retried.
-                        if (mcdata.targetIndex == -2)
+                        // UnsetIndex means not looked up yet. A negative result is kept, so the
+                        // error below is logged on every call instead of the lookup being retried.
+                        if (mcdata.targetIndex == UnsetIndex)
                         {// 1st
                             mcdata.targetIndex = mdc.getBaseDataIndex(target_baseDataID);
                         }
@@ -1372,7 +1366,7 @@ namespace live2d
 
                 public class MeshDrawContext : IDrawContext
         {
-            internal int targetIndex = -2;
+            internal int targetIndex = UnsetIndex;
 
                 internal float[] positions;
                 internal float[] transformedPositions;

@@ -100,7 +100,7 @@ namespace live2d
                                         // second.
                                         if (isFps && 5f < value && value < 121f)
                                         {
-                                            result.framesPerSecond = (float)value;
+                                            result.framesPerSecond = value;
                                         }
                                     }
                                     i = endPos[0];
@@ -137,12 +137,12 @@ namespace live2d
                         if (equalsIndex >= 0)
                         {
                             Motion motion = new Motion();
-                            if (ByteParser.MatchesAt(str, nameStart, "VISIBLE:"))
+                            if (ByteParser.MatchesAt(str, nameStart, VisiblePrefix))
                             {
                                 motion.Kind = Motion.KindVisible;
                                 motion.ParamName = Encoding.UTF8.GetString(str, nameStart, equalsIndex - nameStart);
                             }
-                            else if (ByteParser.MatchesAt(str, nameStart, "LAYOUT:"))
+                            else if (ByteParser.MatchesAt(str, nameStart, LayoutPrefix))
                             {
                                 // The 7-character LAYOUT: prefix is stripped. An unrecognised
                                 // suffix leaves Kind at 0 (KindNone), so the track plays as an
@@ -239,9 +239,9 @@ namespace live2d
 			long elapsed = timeMSec - motionQueueEnt.StartTimeMSec;
 			// For example, 1520 ms elapsed at 30 fps is frame 45.6: frameIndex is 45 and fraction
 			// is 0.6.
-			float frame = (float)elapsed * framesPerSecond / 1000f;
+			float frame = elapsed * framesPerSecond / 1000f;
 			int frameIndex = (int)frame;
-			float fraction = (float)(frame - (float)frameIndex);
+			float fraction = frame - frameIndex;
 			for (int i = 0; i < motions.Count; i++)
 			{
 				Motion motion = motions[i];

@@ -11,7 +11,7 @@ namespace live2d
 		/// <summary>
 		/// Up to six parameters may lie between keys at once: 2^6 corners and the end mark.
 		/// </summary>
-		private const int PivotTableSize = 65;
+		internal const int PivotTableSize = 65;
 
 		private ALive2DModel model;
 		private bool needSetup = true;

@@ -25,13 +25,13 @@ namespace live2d{
 
 		/// <summary>
 		/// The cached index is valid only for the version it was stored with. Any other version
-		/// yields -2 and forces a fresh lookup.
+		/// yields NoIndex and forces a fresh lookup.
 		/// </summary>
 		internal int GetCachedParamIndex(int version) 
 		{
 			if (cachedVersion != version ) 
 			{
-				cachedParamIndex = -2;
+				cachedParamIndex = NoIndex;
 			}
 			return cachedParamIndex;
 		}
@@ -67,7 +67,7 @@ namespace live2d{
 		private ParamID paramId;		// パラメタID
 		private float[] keyValues;		// キーフォームの値
 
-		private int cachedParamIndex = -2;	// temporary parameter index
+		private int cachedParamIndex = NoIndex;	// temporary parameter index
 		private int cachedVersion = -1;	// temporary version number
 
 		private int pivotIndex = 0;

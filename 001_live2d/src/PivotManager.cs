@@ -37,7 +37,7 @@ namespace live2d
             {
                 int value = pivots[i].GetCachedParamIndex(initVersion);
                 // A lookup here is not stored in the cache. Only CalcPivotValues caches it.
-                if (value == -2)
+                if (value == PivotEntry.NoIndex)
                 {
                     value = context.getParamIndex(pivots[i].getParamID());
                 }
@@ -64,7 +64,7 @@ namespace live2d
             {
                 PivotEntry pivot = pivots[i];
                 int index = pivot.GetCachedParamIndex(initVersion);
-                if (index == -2)
+                if (index == PivotEntry.NoIndex)
                 {
                     index = context.getParamIndex(pivot.getParamID());
                     pivot.SetCachedParamIndex(index, initVersion);
@@ -161,7 +161,7 @@ namespace live2d
             int tableSize = 1 << interpCount;
             // More than 64 corners (interpCount above 6) only prints a warning. The buffers must
             // still be large enough.
-            if ((tableSize + 1) > 0x41)
+            if ((tableSize + 1) > ModelContext.PivotTableSize)
             {
                 System.Console.Write("=================================================\n");
                 System.Console.Write("想定サイズを超える補間回数です {0}\n ", tableSize);
