@@ -89,7 +89,7 @@ public class BattleController : GameKit.Controller
 								RequestGameOver ();
 						}
 						
-						if ((mGhostObject == null || (mGhostObject != null && (!(mGhostObject.activeInHierarchy)))) == true) {
+						if (mGhostObject == null || !mGhostObject.activeInHierarchy) {
 								mGhostAppearTimeCount -= Time.deltaTime;
 								if (mGhostAppearTimeCount <= 0 && GhostIsAppearable) {
 										TryCreateGhost ();
@@ -112,7 +112,7 @@ public class BattleController : GameKit.Controller
 				State = StateType.Prepare;
 				
 				if (parameterObject != null) {
-						Debug.Log (parameterObject as object);
+						Debug.Log (parameterObject);
 						stageId = ((Parameter)parameterObject).stage;
 				}
 			GameObject stagePrefab = Resources.Load<GameObject> ("Battle/Prefabs/Stage" + stageId.ToString ());
@@ -281,7 +281,7 @@ public class BattleController : GameKit.Controller
 								achievements [stageId - 1] = Score.GetAchievement ();
 								GameData.Data.Instance.Set ("highscores", highscores);
 								GameData.Data.Instance.Set ("achievements", achievements);
-								if (unlockedStage == stageId && stageId < 16) {
+								if (unlockedStage == stageId && stageId < GameData.Data.StageCount) {
 										GameData.Data.Instance.Set ("unlockedStage", ++unlockedStage);
 								}
 								GameData.Data.Instance.Save ();
@@ -335,7 +335,7 @@ public class BattleController : GameKit.Controller
 		public void RequestNext ()
 		{
 				Everyplay.StopRecording ();
-				if (stageId != 16) {
+				if (stageId != GameData.Data.StageCount) {
 						++stageId;
 				} else {
 						stageId = 1000;
@@ -352,7 +352,7 @@ public class BattleController : GameKit.Controller
 		public void TryCreateGhost ()
 		{
 				
-				if ((mGhostObject == null || (mGhostObject != null && (!(mGhostObject.activeInHierarchy)))) == true) {
+				if (mGhostObject == null || !mGhostObject.activeInHierarchy) {
 						mGhostAppearTimeCount = 5;
 			
 						mGhostObject = GameObjectUtil.CreateGameObject (ghostPrefab, rootView);

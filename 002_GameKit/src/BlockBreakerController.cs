@@ -12,7 +12,7 @@ public class BlockBreakerController : MonoBehaviour
         targetLayer = 1 << LayerMask.NameToLayer("BreakableBlock");
         if (BreakCarryObject)
         {
-            targetLayer |= 1 << (LayerMask.NameToLayer("CarryObject") & 31);
+            targetLayer |= 1 << LayerMask.NameToLayer("CarryObject");
         }
     }
 

@@ -15,7 +15,7 @@ public class GroundSensor : MonoBehaviour
         // 対象レイヤー名をレイヤーマスクに変換
         foreach (var layerName in TargetLayerNames)
         {
-            mTargetLayers |= 1 << (LayerMask.NameToLayer(layerName) & 31);
+            mTargetLayers |= 1 << LayerMask.NameToLayer(layerName);
         }
     }
     // 衝突しているか？
@@ -27,7 +27,7 @@ public class GroundSensor : MonoBehaviour
             // 点衝突検出
             // 第1引数：位置
             // 第2引数：衝突対象とするレイヤーマスク
-            return (bool)Physics2D.OverlapPoint(transform.position, mTargetLayers);
+            return Physics2D.OverlapPoint(transform.position, mTargetLayers);
         }
         var r = radius * Mathf.Max(transform.lossyScale.x, transform.lossyScale.y);
         Vector2 pos = Vector2.up * r + new Vector2(transform.position.x, transform.position.y);
@@ -36,7 +36,7 @@ public class GroundSensor : MonoBehaviour
         // 第1引数：位置
         // 第2引数：半径
         // 第3引数：衝突対象とするレイヤーマスク
-        return (bool)Physics2D.OverlapCircle(pos, r, mTargetLayers);
+        return Physics2D.OverlapCircle(pos, r, mTargetLayers);
     }
     public float ConveyerVelocity()
     {

@@ -11,7 +11,7 @@ using System.Text.Json;
 /// first use.
 /// </summary>
 public class Data {
-	private const int StageCount = 16;
+	public const int StageCount = 16;
 	private static Data instance;
 	private Dictionary<string, object> values = new Dictionary<string, object>();
 

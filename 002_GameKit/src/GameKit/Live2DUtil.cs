@@ -107,9 +107,9 @@ public static class Live2DUtil {
 
 		/* テクスチャの作成 */
 		// テクスチャデータ取り出し
-		var texturesThing = modelSetting.getTextureFiles();
-		string[] s_textures = texturesThing["s_textures"];
-		string[] textures = texturesThing["textures"];
+		var textureFiles = modelSetting.getTextureFiles();
+		string[] s_textures = textureFiles["s_textures"];
+		string[] textures = textureFiles["textures"];
 		// The list keeps the setting's order, so index i is texture i.
 		List<Texture2D> _textures = new List<Texture2D>();
 		// アセットバンドルあり
@@ -164,7 +164,7 @@ public static class Live2DUtil {
 		for(int i = 0; i < expressionFiles.Length; i++)
 		{
 			TextAsset expText = FileUtil.ReadTextAsset(expressionFiles[i]);
-			expressions.Add(expressionNames[i], (convertExpressionMotion(expText) as AMotion)); 
+			expressions.Add(expressionNames[i], convertExpressionMotion(expText)); 
 		}
 		result.Expressions = expressions;
 		
@@ -174,13 +174,13 @@ public static class Live2DUtil {
 		result.Layout = layout;
 		
 		/* 当たり判定の設定 */
-		Dictionary<string, string> hitHreaDefs = new Dictionary<string, string> ();
+		Dictionary<string, string> hitAreaDefs = new Dictionary<string, string> ();
 		int num = modelSetting.getHitAreasNum();
 		for (int i = 0; i < num; i++)
 		{
-			hitHreaDefs.Add(modelSetting.getHitAreaID(i), modelSetting.getHitAreaName(i));
+			hitAreaDefs.Add(modelSetting.getHitAreaID(i), modelSetting.getHitAreaName(i));
 		}
-		result.HitArea = hitHreaDefs;
+		result.HitArea = hitAreaDefs;
 		
 		/* 初期化用ファイル */
 		Dictionary<string, float> initParams = new Dictionary<string, float>();
