@@ -10,7 +10,7 @@ namespace Tests
 	public class BattleTests
 	{
 		[Fact]
-		public void J14_Start_ReadsTheMapPlacesThePlayerAndRunsTheClock()
+		public void Start_ReadsTheMapPlacesThePlayerAndRunsTheClock()
 		{
 			// The screen is covered when the stage starts; the battle uncovers it.
 			using var locale = new CommaLocale();
@@ -30,7 +30,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void J14_StaffRoll_HidesTheClockAndScore()
+		public void StaffRoll_HidesTheClockAndScore()
 		{
 			Start(1000);
 			Assert.False(UI.Find("Dashboard/TimeFrame").gameObject.activeSelf);
@@ -40,7 +40,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void J15_Clear_SavesCountsTheBonusAndUnlocks()
+		public void Clear_SavesCountsTheBonusAndUnlocks()
 		{
 			Start(1);
 			Contact("Player(Clone)", "Score1");
@@ -76,7 +76,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void J15_StaffRollCleared_GoesToTheSplash()
+		public void StaffRollCleared_GoesToTheSplash()
 		{
 			Start(1000);
 			Contact("Player(Clone)", "Goal");
@@ -94,7 +94,7 @@ namespace Tests
 		[InlineData("fall")]
 		[InlineData("enemy")]
 		[InlineData("time")]
-		public void J16_GameOver_ShowsItsViewAfterASecond(string way)
+		public void GameOver_ShowsItsViewAfterASecond(string way)
 		{
 			Start(1);
 			switch (way)
@@ -115,7 +115,7 @@ namespace Tests
 		[InlineData("back")]
 		[InlineData("button")]
 		[InlineData("app")]
-		public void J17_Pause_StopsTimeAndResumes(string way)
+		public void Pause_StopsTimeAndResumes(string way)
 		{
 			Start(1);
 			Contact("Player(Clone)", "GrowItem");
@@ -148,7 +148,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void J18_Retry_PlaysTheStageAgain()
+		public void Retry_PlaysTheStageAgain()
 		{
 			Start(2);
 			Player.transform.position = new Vector3(20, -5, 0);
@@ -166,7 +166,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void J18_Home_GoesToTheTitleWithTheStage()
+		public void Home_GoesToTheTitleWithTheStage()
 		{
 			Start(2);
 			GameOver();
@@ -183,7 +183,7 @@ namespace Tests
 		[Theory]
 		[InlineData(1, "evening")]
 		[InlineData(16, "night")]
-		public void J18_Next_GoesToTheNextStageAndAfterSixteenTheStaffRoll(int stage, string environment)
+		public void Next_GoesToTheNextStageAndAfterSixteenTheStaffRoll(int stage, string environment)
 		{
 			Start(stage);
 			GameObject block = Find("Block(Clone)");
@@ -198,7 +198,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void J18_Video_PlaysTheLastRecordingOnceInTwoSeconds()
+		public void Video_PlaysTheLastRecordingOnceInTwoSeconds()
 		{
 			Start(1);
 			GameOver();

@@ -8,7 +8,7 @@ namespace Tests
 	public class LookTests
 	{
 		[Fact]
-		public void J21_Camera_FollowsThePlayerAndTheBackgroundItsClouds()
+		public void Camera_FollowsThePlayerAndTheBackgroundItsClouds()
 		{
 			Start(1);
 			var camera = Find("BattleController/Root/MainCamera").transform;
@@ -27,7 +27,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void J21_LinkedCamera_FollowsItsLink()
+		public void LinkedCamera_FollowsItsLink()
 		{
 			Start(1);
 			var link = Find("BattleController/Root/CameraLink").GetComponent<LinkCamera>();
@@ -38,7 +38,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void J21_EnvironmentSprite_TakesTheStagesLook()
+		public void EnvironmentSprite_TakesTheStagesLook()
 		{
 			Start(2);
 			var sprite = Find("BattleController/Root/Sky/Sprite").GetComponent<SpriteRenderer>();
@@ -47,7 +47,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void J21_Dashboard_RecordButtonAndCentredButtons()
+		public void Dashboard_RecordButtonAndCentredButtons()
 		{
 			Start(1);
 			var record = UI.Find("Dashboard/RecordButton").GetComponent<UIButtonAnimation>();

@@ -10,7 +10,7 @@ namespace Tests
 	public class PieceTests
 	{
 		[Fact]
-		public void J20_Ghost_AppearsChasesAndComesAgainAfterItsWait()
+		public void Ghost_AppearsChasesAndComesAgainAfterItsWait()
 		{
 			Start(1);
 			var ghost = Find("Ghost(Clone)");
@@ -28,7 +28,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void J20_Balance_SinksUnderThePlayerAndLiftsItsPartner()
+		public void Balance_SinksUnderThePlayerAndLiftsItsPartner()
 		{
 			using var locale = new CommaLocale();
 			Start(2);
@@ -42,7 +42,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void J20_BoundBall_LaunchesWhatFallsOnIt()
+		public void BoundBall_LaunchesWhatFallsOnIt()
 		{
 			Start(2);
 			var ball = Find("BoundBall");
@@ -61,7 +61,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void J20_Canon_ShootsBulletsThatExpire()
+		public void Canon_ShootsBulletsThatExpire()
 		{
 			Start(2);
 			int Bullets() => Engine.Live().Count(g => g.name == "Bullet(Clone)");
@@ -76,7 +76,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void J20_FellingABox_BeatsAnEnemy()
+		public void FellingABox_BeatsAnEnemy()
 		{
 			Start(1);
 			var enemy = Find("Enemy");
@@ -95,7 +95,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void J20_Weight_TakesItsGravityAndDrags()
+		public void Weight_TakesItsGravityAndDrags()
 		{
 			using var locale = new CommaLocale();
 			Start(2);
@@ -112,7 +112,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void J20_GroundSensorAndIce()
+		public void GroundSensorAndIce()
 		{
 			Start(2);
 			var sensor = Player.GetComponentInChildren<GroundSensor>();
@@ -135,7 +135,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void J20_Switch_MovesAndRemovesItsBlocks()
+		public void Switch_MovesAndRemovesItsBlocks()
 		{
 			using var locale = new CommaLocale();
 			Start(2);
@@ -154,7 +154,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void J20_Warp_SendsAnApproachingPlayerToItsPartner()
+		public void Warp_SendsAnApproachingPlayerToItsPartner()
 		{
 			Start(2);
 			GameObject warpIn = Find("WarpIn"), warpOut = Find("WarpOut");
@@ -174,7 +174,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void J20_AchievementItem_ShowsItIsDoneAlready()
+		public void AchievementItem_ShowsItIsDoneAlready()
 		{
 			Battle.MainScene();
 			((List<int>)GameData.Data.Instance.Get("achievements"))[0] = 1;

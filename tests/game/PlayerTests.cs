@@ -10,7 +10,7 @@ namespace Tests
 		static Rigidbody2D Body => Player.rigidbody2D;
 
 		[Fact]
-		public void J19_RunsUpToItsTopSpeed_TapJumps_HoldJumpsHigher()
+		public void RunsUpToItsTopSpeed_TapJumps_HoldJumpsHigher()
 		{
 			Start(1);
 			Engine.Run(2f);
@@ -31,7 +31,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void J19_DoubleJump_OnlyAfterItsItem_AndOnlyOnce()
+		public void DoubleJump_OnlyAfterItsItem_AndOnlyOnce()
 		{
 			Start(1);
 			Tap();
@@ -49,7 +49,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void J19_Grow_BreaksBlocksAndBeatsEnemies_ThenEnds()
+		public void Grow_BreaksBlocksAndBeatsEnemies_ThenEnds()
 		{
 			Start(1);
 			var block = Find("BreakableBlock");
@@ -71,7 +71,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void J19_CarryAndThrow()
+		public void CarryAndThrow()
 		{
 			Start(1);
 			var box = Find("Box");
@@ -89,7 +89,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void J19_Balloon_LiftsThenPops()
+		public void Balloon_LiftsThenPops()
 		{
 			Start(2);
 			Contact("Player(Clone)", "Balloon");
@@ -105,7 +105,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void J19_Conveyer_CarriesThePlayer()
+		public void Conveyer_CarriesThePlayer()
 		{
 			Start(2);
 			Player.transform.position = new Vector3(4.5f, 3.5f, 0);
@@ -117,7 +117,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void J19_GhostItems_CallAndStopTheGhost()
+		public void GhostItems_CallAndStopTheGhost()
 		{
 			Start(2);
 			Assert.False(Game.GhostIsAppearable);

@@ -63,7 +63,7 @@ namespace Tests
 		static bool Shown(string controller) => GameObject.Find(controller + "/UIRoot") != null;
 
 		[Fact]
-		public void J7_TestScenes_SwitchAmongThreeScenesSharingOneParameter()
+		public void TestScenes_SwitchAmongThreeScenesSharingOneParameter()
 		{
 			MainScene("TestScene1Controller");
 			Engine.Run(0.2f);
@@ -87,7 +87,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void J7_SwitchDuringASwitch_IsDropped()
+		public void SwitchDuringASwitch_IsDropped()
 		{
 			MainScene("TestScene1Controller");
 			Engine.Run(0.2f);
@@ -107,7 +107,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void J7_RefusedWillResume_RollsBack()
+		public void RefusedWillResume_RollsBack()
 		{
 			MainScene("TestScene1Controller");
 			Engine.Run(0.2f);
@@ -132,7 +132,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void J8_ControllersOpenedAlone_MakeServicesOnceAndStartThemselves()
+		public void ControllersOpenedAlone_MakeServicesOnceAndStartThemselves()
 		{
 			Host.Reset();
 			World.Setup(Battle.Assets);
@@ -148,7 +148,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void J9_Services_FoundAndCached_PrefabsAndScenario()
+		public void Services_FoundAndCached_PrefabsAndScenario()
 		{
 			MainScene("TestScene1Controller");
 			var locate = ServiceUtil.Service<LocateService>();
@@ -182,7 +182,7 @@ namespace Tests
 		class Line : Paragraph { }
 
 		[Fact]
-		public void J10_TaskChain_RunsActionsInOrderAtTheirWaits()
+		public void TaskChain_RunsActionsInOrderAtTheirWaits()
 		{
 			MainScene("TestScene1Controller");
 			var button = World.Build("Tasks", null, go => go.AddComponent<TestTaskChainService>());
@@ -193,7 +193,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void J11_BlinkingLabel_BlinksAtItsIntervalAndStops()
+		public void BlinkingLabel_BlinksAtItsIntervalAndStops()
 		{
 			Host.Reset();
 			var go = World.Build("Label", null, g => { g.AddComponent<UILabel>().text = "TAP"; g.AddComponent<BlinkLabelFunction>(); });

@@ -49,7 +49,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void J12_CreateModelSetting_FromFiles()
+		public void CreateModelSetting_FromFiles()
 		{
 			var s = FromFiles();
 			Assert.Equal(400f, s.Model.getCanvasWidth());
@@ -66,7 +66,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void J6_ModelSettingFile_ScalePhysicsAndPose()
+		public void ModelSettingFile_ScalePhysicsAndPose()
 		{
 			var s = FromFiles();
 			Assert.Equal(1.5f, s.Scale);
@@ -76,7 +76,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void J12_CreateModelSetting_FromABundle()
+		public void CreateModelSetting_FromABundle()
 		{
 			Host.Reset();
 			var bundle = Folder(("model.moc", ModelWriter.Sample()), ("t0.png", new byte[0]), ("physics.json", Physics), ("pose.json", Pose),
@@ -90,7 +90,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void J12_Canvas_PlaysTheStartedMotionAndDrawsTheModel()
+		public void Canvas_PlaysTheStartedMotionAndDrawsTheModel()
 		{
 			var s = FromFiles();
 			var canvas = Live2DUtil.CreateLive2DCanvas(new Vector2(1, 2));

@@ -12,7 +12,7 @@ namespace Tests.Live2D
 		static Live2DModelUnity Load() => Live2DModelUnity.loadModel(ModelWriter.Sample());
 
 		[Fact]
-		public void J1_LoadModel_ReadsParametersPartsDeformersAndMeshes()
+		public void LoadModel_ReadsParametersPartsDeformersAndMeshes()
 		{
 			var model = Load();
 			var ctx = model.getModelContext();
@@ -26,7 +26,7 @@ namespace Tests.Live2D
 		}
 
 		[Fact]
-		public void J1_UnknownClassNumber_IsReportedAndReadAsNull()
+		public void UnknownClassNumber_IsReportedAndReadAsNull()
 		{
 			var w = new ModelWriter().List(x => x.Int(99), x => x.Int(BReader.KindString).Str("next"));
 			var output = new StringWriter();
@@ -43,13 +43,13 @@ namespace Tests.Live2D
 		}
 
 		[Fact]
-		public void J1_StreamWithoutMark_IsRefused()
+		public void StreamWithoutMark_IsRefused()
 		{
 			Assert.Null(Live2DModelUnity.loadModel(new ModelWriter().Int(1).Int(8).ToArray()));
 		}
 
 		[Fact]
-		public void J2_SetParameterAndUpdate_DeformsDrawsInOrderAndFlagsOutside()
+		public void SetParameterAndUpdate_DeformsDrawsInOrderAndFlagsOutside()
 		{
 			var model = Load();
 			model.setTexture(0, new Texture2D());
@@ -90,7 +90,7 @@ namespace Tests.Live2D
 		}
 
 		[Fact]
-		public void J2_MeshOnADeformerOutsideItsKeys_IsNotDrawn()
+		public void MeshOnADeformerOutsideItsKeys_IsNotDrawn()
 		{
 			float[] square = { 0, 0, 1, 0, 1, 1, 0, 1 };
 			var model = Live2DModelUnity.loadModel(ModelWriter.Model(new[] { ModelWriter.Param("PARAM_ANGLE", -30, 30, 0) },
@@ -109,7 +109,7 @@ namespace Tests.Live2D
 		}
 
 		[Fact]
-		public void J3_Draw_BatchesConsecutiveMeshesOfOneTexture()
+		public void Draw_BatchesConsecutiveMeshesOfOneTexture()
 		{
 			var model = Load();
 			var t0 = new Texture2D();

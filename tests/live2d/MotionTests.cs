@@ -17,7 +17,7 @@ namespace Tests.Live2D
 		}
 
 		[Fact]
-		public void J4_LoadMotion_ReadsTracksCommentsFpsAndPrefixes()
+		public void LoadMotion_ReadsTracksCommentsFpsAndPrefixes()
 		{
 			var motion = Motion("# a comment = 1,2\r\n$fps=10\r\n$other=99\r\nPARAM_ANGLE=0,10,20,30\r\nVISIBLE:PARTS_01=1,0\r\nLAYOUT:X=5,5\r\nLAYOUT:FOO=7\r\n9bad=1\r\nEMPTY=\r\n");
 			// Four frames at 10 fps.
@@ -49,7 +49,7 @@ namespace Tests.Live2D
 		}
 
 		[Fact]
-		public void J5_PlayMotion_FadesInFollowsFramesAndFinishes()
+		public void PlayMotion_FadesInFollowsFramesAndFinishes()
 		{
 			var model = Model();
 			var motion = Motion("$fps=10\r\nPARAM_ANGLE=0,10,20,30\r\nSHORT=4\r\n");

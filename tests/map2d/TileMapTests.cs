@@ -44,7 +44,7 @@ namespace Tests
 		static Transform Layer(TileMap map, string name) => map.transform.Find(name);
 
 		[Fact]
-		public void J13_Deploy_PlacesTilesCollidersAndObjects()
+		public void Deploy_PlacesTilesCollidersAndObjects()
 		{
 			using var locale = new CommaLocale();
 			var map = Map();
@@ -85,7 +85,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void J13_ClearAndDeployAgain_TakesPooledTilesBack()
+		public void ClearAndDeployAgain_TakesPooledTilesBack()
 		{
 			var map = Map();
 			var coins = Layer(map, "ground").Cast<Transform>().Where(t => t.name == "Coin(Clone)").Select(t => t.gameObject).ToList();
